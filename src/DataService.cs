@@ -1,0 +1,45 @@
+using System.Collections;
+using System.IO;
+using System.Collections.Generic;
+using SQLite4Unity3d;
+using UnityEngine;
+
+public class DataService
+{
+    public SQLiteConnection connection;
+
+    public DataService(string DatabaseName)
+    {
+        string _dbPath = string.Format("{0}/{1}", Application.persistentDataPath, DatabaseName);
+
+        if (!System.IO.File.Exists(_dbPath))
+        {
+            Debug.Log("Database not in Persistent path");
+
+            // if it doesn't ->
+            // Open StreamingAssets directory and load the db -> 
+            //if your db is in StreamingAssets
+
+            WWW loadDB = new WWW("jar:file://" + Application.dataPath + "!/assets/" + DatabaseName);
+
+            while (!loadDB.isDone) { }
+
+            // then save to Application.persistentDataPath
+            File.WriteAllBytes(_dbPath, loadDB.bytes);
+            Debug.Log("Database written");
+        }
+        var dbPath = _dbPath;
+        connection = new SQLiteConnection(dbPath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, false);
+    }
+
+    public void UpdateRecord<T>(T obj)
+    {
+        connection.Update(obj);
+    }
+
+    public IEnumerable<T> GetRecord<T>() where T : new()
+    {
+        return connection.Table<T>();
+    }
+
+}
