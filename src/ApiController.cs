@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 
 public class ApiController : MonoBehaviour
 {
-    private const string _postUrl = "http://203.0.113.10//api/v1.0/";
+    private static readonly string _postUrl = System.Environment.GetEnvironmentVariable("API_URL") ?? "http://203.0.113.10//api/v1.0/";
 
     public string EndPointName { get; set; }
 

@@ -31,6 +31,33 @@ public class GameDetails
 }
 
 /// <summary>
+/// Class <c>PlayerProfile</c> represents the local player's profile.
+/// </summary>
+public class PlayerProfile
+{
+    public PlayerProfile()
+    {
+        // As in GameDetails, every row shares this one key, so the table holds the one profile row
+        // and an update replaces it whatever the user name is.
+        Player = "Player";
+    }
+
+    [PrimaryKey]
+    public string Player { get; set; }
+
+    public string Username { get; set; }
+    public string UserId { get; set; }
+    public string Email { get; set; }
+    public string AccessToken { get; set; }
+    public string DeviceToken { get; set; }
+    public int Coins { get; set; }
+    public int Gems { get; set; }
+    public int Wins { get; set; }
+    public int Lose { get; set; }
+    public string Rank { get; set; }
+}
+
+/// <summary>
 /// Class <c>GiftDetails</c> represents gift details.
 /// </summary>
 public class GiftDetails

@@ -638,7 +638,7 @@ public class GameHandler : MonoBehaviour
                         // RELEASE ONE CHIP FORM HOME
                         chipsHavingTurn.ToArray()[0].ReleaseChipFromHome();
 
-                        chipsHavingTurn.ToArray()[0].NextMoveAfterReleaseFromJail(Globals.dice_2Number);
+                        chipsHavingTurn.ToArray()[0].NextMoveAfterReleaseFromJail(Globals.dice_2Number, false);
 
                         chipsHavingTurn.ToList().RemoveAt(0);
                         Globals.dice_2Number = 0;

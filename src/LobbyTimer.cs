@@ -15,7 +15,7 @@ public class LobbyTimer : MonoBehaviour
 	/// Taken in Awake so the countdown starts when the object is created, not when Start runs.
 	/// </summary>
 	private float startTime;
-	private GameHandler gameHandlerRef;
+	private PTP_GAMEHANDLER.GameHandler gameHandlerRef;
 	private UI_Handler uiHandlerRef;
 	#endregion
 	#region Public Fields
@@ -34,7 +34,7 @@ public class LobbyTimer : MonoBehaviour
 	void Start()
 	{
 		uiHandlerRef = FindObjectOfType<UI_Handler>();
-		gameHandlerRef = FindObjectOfType<GameHandler>();
+		gameHandlerRef = FindObjectOfType<PTP_GAMEHANDLER.GameHandler>();
 	}
 	void Update () {
 		// When time runs out the game starts once, and the timer destroys itself so StartGame is

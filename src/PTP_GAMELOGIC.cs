@@ -81,7 +81,7 @@ public class PTP_GAMELOGIC : Photon.PunBehaviour , IPunTurnManagerCallbacks {
         turnManager.ChangeTurn(false);
     }
 
-    public void SendEventToOtherPlayers(ExitGames.Client.Photon.Hashtable hashTable, byte flag, bool isFinished, bool isBonusTurn = false)
+    public void SendEventToOtherPlayers(ExitGames.Client.Photon.Hashtable hashTable, byte flag, bool isFinished = false, bool isBonusTurn = false)
     {
         turnManager.SendMove(hashTable, flag, isFinished, isBonusTurn);
     }

@@ -184,7 +184,7 @@ public class RollDice : MonoBehaviour
 			hashTable.Add("DiceName", this.gameObject.name);
 			hashTable.Add("PlayerId", PhotonNetwork.player.ID);
 			// The roll is added to the room cache, so players who join later also receive it.
-			gameLogic.SendEventToOtherPlayers(hashTable, EventCaching.AddToRoomCacheGlobal, false,false);
+			gameLogic.SendEventToOtherPlayers(hashTable, PTP_TurnManager.rollingDice, false,false);
 		}
 
 		PlayDiceSound();

@@ -445,7 +445,7 @@ public class UI_Handler : MonoBehaviour
 
     public void OnPassAndPlayButtonAndAI_ButtonClicked(bool IsAI_Mode) {
 
-        Globals.gameModeIs = IsAI_Mode ? Globals.GameMode.ARTIFICIAL : Globals.GameMode.PASS_N_PLAY;
+        Globals.gameModeIs = IsAI_Mode ? Globals.GameMode.VS_AI : Globals.GameMode.PASS_AND_PLAY;
         EnableLoadingPanel();
         adMobAdsHandlerRef.DestroyBannerAd();
         // Offline modes start only through the rewarded-ad flow, which takes the TO_PLAY_GAME

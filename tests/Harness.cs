@@ -1,0 +1,91 @@
+// Test helpers: a phone (the player on the fast clock, in this process) and the backend
+// replacement started on loopback.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>One phone: the player as the README starts it, on a fast clock, with its own data folder.</summary>
+    public sealed class Phone
+    {
+        public readonly UnityPlayer.Player Player;
+        public readonly string Data;
+        readonly System.Collections.Generic.List<Exception> errors = new System.Collections.Generic.List<Exception>();
+
+        public Phone(string data = null)
+        {
+            Data = data ?? Path.Combine(Path.GetTempPath(), "ludo-test-" + Guid.NewGuid().ToString("N"));
+            typeof(Globals).TypeInitializer.Invoke(null, null);
+            UnityEngine.Debug.unityLogger.logEnabled = true;
+            UnityEngine.Engine.OnScriptException = errors.Add;
+            Player = UnityPlayer.Player.Start(Data, fast: true);
+        }
+
+        /// <summary>A new start of the app on the same phone.</summary>
+        public Phone Restart() => new Phone(Data);
+
+        /// <summary>Lets game time pass; an exception thrown by a script in that time fails the test.</summary>
+        public Phone Wait(float seconds)
+        {
+            Player.Wait(seconds);
+            if (errors.Count > 0) throw new AggregateException("a script threw", errors);
+            return this;
+        }
+        public Phone Click(string target, float wait = 0.1f) { Player.Click(target); return Wait(wait); }
+        public Phone Type(string target, string text) { Player.Run("type " + target + " " + text); return this; }
+        public string Show() => Player.Show();
+        public GameObject Get(string target) => Player.Target(target);
+        public string Text(string target) => Get(target).GetComponent<Text>().text;
+        public bool Active(string target) => UnityEngine.Engine.SceneObjects().Any(o => o.activeInHierarchy && UnityPlayer.Player.PathOf(o).EndsWith(target));
+        public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+        /// <summary>Starts the app and waits for the Landing scene.</summary>
+        public static Phone Landing(string data = null) => new Phone(data).Wait(2.5f);
+
+        /// <summary>A guest on the main menu.</summary>
+        public static Phone Guest() => Landing().Click("PlayAsGuestButton", 1.5f);
+    }
+
+    /// <summary>The backend replacement on loopback; API_URL points the game at it.</summary>
+    public static class Backend
+    {
+        static Process process;
+        public static readonly int Port = FreePort();
+
+        public static void Start()
+        {
+            if (process != null && !process.HasExited) return;
+            Environment.SetEnvironmentVariable("API_URL", "http://127.0.0.1:" + Port + "/api/v1.0/");
+            process = Process.Start(new ProcessStartInfo("dotnet", $"{Path.Combine(AppContext.BaseDirectory, "GameBackend.dll")} --port {Port}")
+            { RedirectStandardOutput = true, UseShellExecute = false });
+            if (!process.StandardOutput.ReadLine().Contains("listening")) throw new InvalidOperationException("backend did not start");
+            process.OutputDataReceived += (s, e) => { };
+            process.BeginOutputReadLine();
+        }
+
+        public static void Restart()
+        {
+            process.Kill();
+            process.WaitForExit();
+            Start();
+        }
+
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+    }
+}
