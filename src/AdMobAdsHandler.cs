@@ -276,5 +276,14 @@ public class AdMobAdsHandler : MonoBehaviour
         if (bannerView != null)
             bannerView.Destroy();
     }
+
+    // The rewarded video ad is one shared instance that outlives this scene's handler.
+    private void OnDestroy()
+    {
+        this.rewardBasedVideoAd.OnAdLoaded -= this.HandleOnRewardBasedVideoAdLoaded;
+        this.rewardBasedVideoAd.OnAdFailedToLoad -= this.HandleOnRewardBasedVideoAdFailedToLoad;
+        this.rewardBasedVideoAd.OnAdRewarded -= this.HandleRewardBasedVideoRewarded;
+        this.rewardBasedVideoAd.OnAdClosed -= this.HandleRewardBasedVideoClosed;
+    }
     #endregion
 }

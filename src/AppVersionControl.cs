@@ -40,7 +40,7 @@ public class AppVersionControl : MonoBehaviour
         {
             if (res.Status.Equals("success"))
             {
-                Debug.Log("App Version :  " + res.data);
+                Debug.Log("App Version :  " + JsonConvert.SerializeObject(res.data));
             }
         }
     }

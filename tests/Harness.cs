@@ -53,6 +53,36 @@ namespace Tests
 
         /// <summary>A guest on the main menu.</summary>
         public static Phone Guest() => Landing().Click("PlayAsGuestButton", 1.5f);
+
+        /// <summary>Registers NAME through the registration panel; the login panel is then open.</summary>
+        public Phone Register(string name, string password = "pw1")
+        {
+            Click("RegisterButton").Type("RegisterUserNameField", name).Type("RegisterPasswordField", password)
+                .Type("RegisterConfirmPasswordField", password).Click("RegisterSubmitButton", 0.5f);
+            return Click("OkButton");
+        }
+
+        public Phone LogIn(string name, string password = "pw1") =>
+            Type("LoginUserNameField", name).Type("LoginPasswordField", password).Click("LoginSubmitButton", 1f);
+
+        /// <summary>A registered player logged in on the main menu of a new phone.</summary>
+        public static Phone User(string name)
+        {
+            Backend.Start();
+            return Landing().Register(name).LogIn(name).Click("OkButton");
+        }
+
+        public static string NewName() => "u" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        /// <summary>What the game printed on the console while ACTION ran.</summary>
+        public static string Console(Action action)
+        {
+            var old = System.Console.Out;
+            var sw = new StringWriter();
+            System.Console.SetOut(sw);
+            try { action(); } finally { System.Console.SetOut(old); }
+            return sw.ToString();
+        }
     }
 
     /// <summary>The backend replacement on loopback; API_URL points the game at it.</summary>
@@ -61,15 +91,18 @@ namespace Tests
         static Process process;
         public static readonly int Port = FreePort();
 
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void PointTheGameAtIt() => Environment.SetEnvironmentVariable("API_URL", "http://127.0.0.1:" + Port + "/api/v1.0/");
+
         public static void Start()
         {
             if (process != null && !process.HasExited) return;
-            Environment.SetEnvironmentVariable("API_URL", "http://127.0.0.1:" + Port + "/api/v1.0/");
             process = Process.Start(new ProcessStartInfo("dotnet", $"{Path.Combine(AppContext.BaseDirectory, "GameBackend.dll")} --port {Port}")
             { RedirectStandardOutput = true, UseShellExecute = false });
             if (!process.StandardOutput.ReadLine().Contains("listening")) throw new InvalidOperationException("backend did not start");
-            process.OutputDataReceived += (s, e) => { };
-            process.BeginOutputReadLine();
+            _ = process.StandardOutput.ReadToEndAsync();
+            var started = process;
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (!started.HasExited) started.Kill(); };
         }
 
         public static void Restart()

@@ -36,9 +36,10 @@ namespace UnityEngine
         public static void RegisterResource(string path, Object asset) => resources[path] = asset;
         internal static Object LoadResource(string path) => resources.TryGetValue(path, out var o) ? o : null;
 
-        /// <summary>Drops every object, coroutine and timer, as a new start of the player would.</summary>
+        /// <summary>Destroys every object, coroutine and timer, as the app's end and a new start would.</summary>
         public static void Reset()
         {
+            foreach (var root in SceneRoots().ToList()) DestroyNow(root);
             objects = new List<GameObject>(); behaviours = new List<MonoBehaviour>();
             coroutines = new List<Coroutine>(); invokes = new List<InvokeCall>();
             destroyQueue = new List<(Object, float)>();

@@ -31,6 +31,7 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
+            headers = headers == null ? null : new Dictionary<string, string>(headers);
             Interlocked.Increment(ref inFlight);
             Task.Run(async () =>
             {

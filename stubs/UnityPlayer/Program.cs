@@ -27,6 +27,7 @@ namespace UnityPlayer
                 if (lines.TryTake(out var line))
                 {
                     if (!player.Run(line)) break;
+                    player.Frames(1);   // no two taps fall in one frame
                 }
                 else if (lines.IsCompleted) break;
                 else player.Frames(1);

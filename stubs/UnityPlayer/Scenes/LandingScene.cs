@@ -44,8 +44,8 @@ namespace UnityPlayer
 
             // Landing panel
             Kit.Button(landingPanel, "PlayAsGuestButton", "Play as Guest");
-            Kit.Opens(Kit.Button(landingPanel, "LoginButton", "Log in", false), loginPanel);
-            Kit.Opens(Kit.Button(landingPanel, "RegisterButton", "Register", false), registrationPanel);
+            Kit.Closes(Kit.Opens(Kit.Button(landingPanel, "LoginButton", "Log in", false), loginPanel), landingPanel);
+            Kit.Closes(Kit.Opens(Kit.Button(landingPanel, "RegisterButton", "Register", false), registrationPanel), landingPanel);
             var guestWarning = Kit.At(landingPanel, "GuestWarningMessageLabel");
             Kit.Text(guestWarning, "A guest's progress stays on this phone only.");
 
@@ -53,12 +53,12 @@ namespace UnityPlayer
             var login = Kit.Button(loginPanel, "PopUp/LoginSubmitButton", "Log in", false).gameObject.AddComponent<LoginPlayer>();
             Kit.Set(login, "userNameOrEmail", Kit.Input(loginPanel, "PopUp/LoginUserNameField"));
             Kit.Set(login, "password", Kit.Input(loginPanel, "PopUp/LoginPasswordField"));
-            Kit.Closes(Kit.Button(loginPanel, "PopUp/LoginCloseButton", "X", false), loginPanel);
+            Kit.Opens(Kit.Closes(Kit.Button(loginPanel, "PopUp/LoginCloseButton", "X", false), loginPanel), landingPanel);
             var register = Kit.Button(registrationPanel, "PopUp/RegisterSubmitButton", "Register", false).gameObject.AddComponent<RegisterPlayer>();
             Kit.Set(register, "userName", Kit.Input(registrationPanel, "PopUp/RegisterUserNameField"));
             Kit.Set(register, "password", Kit.Input(registrationPanel, "PopUp/RegisterPasswordField"));
             Kit.Set(register, "confirmPassword", Kit.Input(registrationPanel, "PopUp/RegisterConfirmPasswordField"));
-            Kit.Closes(Kit.Button(registrationPanel, "PopUp/RegisterCloseButton", "X", false), registrationPanel);
+            Kit.Opens(Kit.Closes(Kit.Button(registrationPanel, "PopUp/RegisterCloseButton", "X", false), registrationPanel), landingPanel);
 
             // Main menu
             Kit.Button(mainMenuPanel, "ProfileBlock/ProfileButton");
@@ -104,7 +104,7 @@ namespace UnityPlayer
             var logout = managers.AddComponent<LogoutPlayer>();
             Kit.Wire(Kit.Button(profilePanel, "PopUp/LogoutButton", "Logout", false), logout, "ShowAreYouSurePopUp");
             var getLoggedIn = Kit.Button(profilePanel, "PopUp/GetLoggedIn", "Log in to keep your progress", false);
-            Kit.Closes(Kit.Opens(getLoggedIn, loginPanel), profilePanel);
+            Kit.Closes(Kit.Closes(Kit.Opens(getLoggedIn, loginPanel), profilePanel), mainMenuPanel);
             Kit.Closes(Kit.Button(profilePanel, "PopUp/CloseButton", "X", false), profilePanel);
 
             // Leaderboard, with the row prefab
