@@ -171,7 +171,7 @@ namespace UnityEngine
                 fixedTime += Time.fixedDeltaTime;
                 foreach (var mb in Live()) Call(mb, "FixedUpdate");
             }
-            foreach (var mb in Live()) Call(mb, "Update");
+            foreach (var mb in Live()) if (!mb.destroyed && mb.enabled && mb.owner.ActiveInHierarchy) Call(mb, "Update");
 
             foreach (var co in coroutines.OrderBy(c => c.order).ToList())
                 if (!co.done && co.Ready()) Step(co);
