@@ -18,6 +18,10 @@ namespace UnityPlayer
                 else { Console.Error.WriteLine("usage: UnityPlayer [--data DIR]"); return 2; }
             }
 
+            // The backend replacement on this machine unless API_URL says otherwise.
+            if (Environment.GetEnvironmentVariable("API_URL") == null)
+                Environment.SetEnvironmentVariable("API_URL", "http://127.0.0.1:5080/api/v1.0/");
+
             var lines = new BlockingCollection<string>();
             new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
 
