@@ -230,9 +230,8 @@ namespace PTP_MP
             String[] stringsToPropagateInRoom = new String[] { "RoomType", "BetAmount", "PrivateTableCode" };
 
 
-           // The name comes from local time, so two clients creating a room in the same second
-           // would ask for the same name.
-           string RoomName = "Room~" + DateTime.Now; ;
+           // The name comes from local time, to the tick.
+           string RoomName = "Room~" + DateTime.Now.Ticks; ;
             RoomOptions roomOp = new RoomOptions()
             {
                 CustomRoomPropertiesForLobby = stringsToPropagateInRoom,
@@ -478,7 +477,7 @@ namespace PTP_MP
                     // A room matches only when mode, bet and code all match; the code comparison
                     // ignores case. Every matching room triggers a JoinRoom call, not just the
                     // first.
-                    if (room.CustomProperties["RoomType"].ToString() == Globals.multiplayerModeIs.ToString() && room.CustomProperties["BetAmount"].ToString() == Globals.betAmount.ToString() && room.CustomProperties["PrivateTableCode"].ToString().ToLower() == Globals.privateRoomCode.ToLower())
+                    if (room.CustomProperties["RoomType"].ToString() == Globals.multiplayerModeIs.ToString() && room.CustomProperties["BetAmount"].ToString() == (Globals.multiplayerModeIs.Equals(Globals.MultiplayerModes.TEAM_UP) ? "0" : Globals.betAmount.ToString()) && room.CustomProperties["PrivateTableCode"].ToString().ToLower() == (Globals.multiplayerModeIs.Equals(Globals.MultiplayerModes.PRIVATE_TABLE) ? Globals.privateRoomCode : "NONE").ToLower())
                     {
                         gameHndlr.RoomName = room.Name;
                         gameHndlr.MaxPlayers = room.MaxPlayers;

@@ -1,4 +1,6 @@
-// Stand-in for the PUN Classic client API (compile-level for now; see issue 6).
+// Stand-in for the PUN Classic client API types the scripts use: Hashtable, PunBehaviour and its
+// callbacks, the option and enum types, PhotonPlayer, RoomInfo/Room and PUN's TurnExtensions.
+// The client itself (PhotonNetwork) is in PhotonNetwork.cs.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,10 +22,12 @@ namespace Photon
 {
     public class MonoBehaviour : UnityEngine.MonoBehaviour { }
 
+    /// <summary>PhotonNetwork calls these on every active PunBehaviour when its messages are dispatched.</summary>
     public class PunBehaviour : MonoBehaviour
     {
         public virtual void OnConnectedToPhoton() { }
         public virtual void OnConnectedToMaster() { }
+        public virtual void OnFailedToConnectToPhoton(DisconnectCause cause) { }
         public virtual void OnJoinedLobby() { }
         public virtual void OnLeftLobby() { }
         public virtual void OnReceivedRoomListUpdate() { }
@@ -78,54 +82,54 @@ public class RoomOptions
     public string[] CustomRoomPropertiesForLobby;
 }
 
+/// <summary>A player in the room; equal by actor number, as in PUN.</summary>
 public class PhotonPlayer
 {
-    public int ID { get; internal set; }
-    public string NickName { get; set; }
+    public int ID { get; internal set; } = -1;
+    public string NickName { get; set; } = "";
+    public override bool Equals(object p) => p is PhotonPlayer o && o.ID == ID;
+    public override int GetHashCode() => ID;
+    public override string ToString() => "#" + ID.ToString("00") + " '" + NickName + "'";
 }
 
 public class RoomInfo
 {
     public string Name { get; internal set; }
     public byte MaxPlayers { get; internal set; }
+    public int PlayerCount { get; internal set; }
+    public bool IsOpen { get; internal set; } = true;
+    public bool IsVisible { get; internal set; } = true;
     public ExitGames.Client.Photon.Hashtable CustomProperties { get; internal set; } = new ExitGames.Client.Photon.Hashtable();
 }
 
 public class Room : RoomInfo
 {
-    public void SetCustomProperties(ExitGames.Client.Photon.Hashtable propertiesToSet) { }
+    /// <summary>Merged here at once (null removes a key); every client in the room, this one included,
+    /// then gets OnPhotonCustomRoomPropertiesChanged.</summary>
+    public void SetCustomProperties(ExitGames.Client.Photon.Hashtable propertiesToSet)
+    {
+        if (propertiesToSet == null) return;
+        PhotonNetwork.Merge(CustomProperties, propertiesToSet);
+        if (this == PhotonNetwork.room) PhotonNetwork.SetRoomProperties(propertiesToSet);
+    }
 }
 
 public class PhotonStream { }
 public class PhotonMessageInfo { }
 
+/// <summary>PUN's TurnExtensions: the turn and its start (server time, ms) live in room properties.</summary>
 public static class TurnExtensions
 {
-    public static int GetTurn(this RoomInfo room) => 0;
-    public static int GetTurnStart(this RoomInfo room) => 0;
-    public static void SetTurn(this Room room, int turn, bool setStartTime = false) { }
-}
+    public static readonly string TurnPropKey = "Turn", TurnStartPropKey = "TStart";
 
-public static class PhotonNetwork
-{
-    public delegate void EventCallback(byte eventCode, object content, int senderId);
-    public static EventCallback OnEventCall;
-    public static bool autoJoinLobby, automaticallySyncScene;
-    public static PhotonPlayer player { get; } = new PhotonPlayer();
-    public static PhotonPlayer[] playerList => new PhotonPlayer[0];
-    public static Room room => null;
-    public static bool isMasterClient => false;
-    public static bool connected => false;
-    public static ConnectionState connectionState => ConnectionState.Disconnected;
-    public static int ServerTimestamp => 0;
-    public static bool ConnectUsingSettings(string gameVersion) => false;
-    public static void Disconnect() { }
-    public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) => false;
-    public static bool JoinRoom(string roomName) => false;
-    public static bool JoinRandomRoom(ExitGames.Client.Photon.Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers) => false;
-    public static bool ReJoinRoom(string roomName) => false;
-    public static bool ReconnectAndRejoin() => false;
-    public static RoomInfo[] GetRoomList() => new RoomInfo[0];
-    public static bool RaiseEvent(byte eventCode, object eventContent, bool sendReliable, RaiseEventOptions options) => false;
-    public static void LoadLevelAsync(string levelName) { }
+    public static int GetTurn(this RoomInfo room) => room?.CustomProperties[TurnPropKey] is int t ? t : 0;
+    public static int GetTurnStart(this RoomInfo room) => room?.CustomProperties[TurnStartPropKey] is int t ? t : 0;
+
+    public static void SetTurn(this Room room, int turn, bool setStartTime = false)
+    {
+        if (room == null) return;
+        var props = new ExitGames.Client.Photon.Hashtable { [TurnPropKey] = turn };
+        if (setStartTime) props[TurnStartPropKey] = PhotonNetwork.ServerTimestamp;
+        room.SetCustomProperties(props);
+    }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity runtime itself: the scene's objects, the frame loop (Start, FixedUpdate,
+// Stand-in for the Unity runtime itself: the scene's objects, the frame loop (Start, network messages, FixedUpdate,
 // Update, coroutines, Invoke, Animator clips, Destroy at the end of the frame), scene loading by
 // name and Instantiate. The player (stubs/UnityPlayer) registers the scene builders, drives the
 // frames and reads the objects for `show`.
@@ -31,6 +31,9 @@ namespace UnityEngine
 
         /// <summary>Printed for every exception a script throws, as Unity's console would.</summary>
         public static Action<Exception> OnScriptException = e => Console.Error.WriteLine("Exception: " + e);
+
+        /// <summary>The network client's dispatch (PUN's handler), run once a frame right after the pending Start calls.</summary>
+        public static Action Network;
 
         public static void RegisterScene(string name, Action build) => sceneBuilders[name] = build;
         public static void RegisterResource(string path, Object asset) => resources[path] = asset;
@@ -156,7 +159,7 @@ namespace UnityEngine
 
         #region Frame
 
-        /// <summary>One frame: Start, FixedUpdate, Update, coroutines, Invoke, Animators, Destroy, scene load.</summary>
+        /// <summary>One frame: Start, network messages, FixedUpdate, Update, coroutines, Invoke, Animators, Destroy, scene load.</summary>
         public static void Frame()
         {
             Time.deltaTime = FrameTime;
@@ -164,6 +167,7 @@ namespace UnityEngine
             Time.frameCount++;
 
             RunPendingStarts();
+            if (Network != null) Guard(Network);
 
             while (fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
             {
