@@ -345,7 +345,7 @@ namespace UnityEngine
                 CopyFields(pair.Key, pair.Value, map);
             if (parent != null) clone.tr.SetParent(parent, false);
             if (position.HasValue) clone.tr.position = position.Value;
-            if (clone.ActiveInHierarchy && parent == null) Activated(clone);
+            if (clone.ActiveInHierarchy) Activated(clone);
             return original is Component ? map[original] : clone;
         }
 
