@@ -240,7 +240,7 @@ public class CommonUI_Handler : MonoBehaviour
 
     public void OnOkButtonClicked(Transform buttonTransform)
     {
-        bool _isIt_Home = buttonTransform.Find("Text").GetComponent<Text>().text.Equals("Home");
+        bool _isIt_Home = buttonTransform.Find("Text").GetComponent<Text>().text.Equals("HOME");
 
         if (_isIt_Home)
             gameUI_HandlerRef.LoadLandingScene();
