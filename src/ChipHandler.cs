@@ -978,6 +978,13 @@ public class ChipHandler : MonoBehaviour
     {
         Debug.Log(" NextMoveAfterReleaseFromJail called with : " + diceNumber);
 
+        // A die already used this turn (0) leaves the released chip on its start square; a move
+        // of 0 would still take one step.
+        if (diceNumber == 0)
+        {
+            return;
+        }
+
         // The move runs with forward false, so MoveChip sends nothing and no capture check
         // follows. Event 4 is then sent here with the die key chosen by isFirstDice.
         MoveChip(diceNumber, false);

@@ -231,12 +231,15 @@ namespace Tests
             Assert.True(Turn(phone, "Yellow"));
 
             phone.Click("YellowDice", 1.5f);
-            Dice(1, 3);
+            Dice(3, 6);
             phone.Click("BlueDice", 1.5f).Click("BlueChip(Clone)0");
-            Assert.Contains("Dice_1_Number: button \"1\"", phone.Show());
+            Assert.Contains("Dice_1_Number: button \"3\"", phone.Show());
+            Assert.False(phone.Active("BlueChip(Clone)0/DiceNumberDialog/Dice_2_Number"));
             Assert.False(phone.Active("BlueChip(Clone)0/TotalDiceNumberDialog"));
-            Move(phone, "BlueChip(Clone)0", "Dice_2_Number");
+            Move(phone, "BlueChip(Clone)0", "Dice_1_Number");
             Assert.Equal("BlueFullHouseSlot", On(phone, "BlueChip(Clone)0"));
+            // The six left over frees a chip, which stays on the start square: no die is left.
+            Assert.Equal("BlueStartSlot", On(phone, "BlueChip(Clone)3"));
         }
 
         [Fact]
