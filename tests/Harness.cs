@@ -25,9 +25,6 @@ namespace Tests
         {
             Data = data ?? Path.Combine(Path.GetTempPath(), "ludo-test-" + Guid.NewGuid().ToString("N"));
             typeof(Globals).TypeInitializer.Invoke(null, null);
-            // A new app start: the ad plug-in's singleton forgets the handlers of earlier phones.
-            foreach (var f in typeof(GoogleMobileAds.Api.RewardBasedVideoAd).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
-                if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(GoogleMobileAds.Api.RewardBasedVideoAd.Instance, null);
             UnityEngine.Debug.unityLogger.logEnabled = true;
             UnityEngine.Engine.OnScriptException = errors.Add;
             Player = UnityPlayer.Player.Start(Data, fast: true);
