@@ -324,13 +324,13 @@ namespace PTP_MP
                 {
                     playerNames.Add(Globals.profileDetails.Username);
                     playerID.Add(PhotonNetwork.player.ID);
-                    // Each entry takes the next colour in join order, so colours depend on the
-                    // order of connections as the master saw them.
-                    playerColors.Add(Globals.GetNextColor);
+                    // Each entry takes the colour of its seat in join order, so colours depend on
+                    // the order of connections as the master saw them.
+                    playerColors.Add(Globals.listOfColors[playerColors.Count]);
                 }
                 playerID.Add(newPlayer.ID);
                 playerNames.Add(newPlayer.NickName);
-                playerColors.Add(Globals.GetNextColor);
+                playerColors.Add(Globals.listOfColors[playerColors.Count]);
             }
             // The event is cached in the room, so players who join later also receive it and start
             // their own lobby timer.
@@ -354,6 +354,13 @@ namespace PTP_MP
         {
             // MissingReference fix start for timer
                 gameHndlr.RemovePlayer=disconnectedPlayer;
+            // The master's lists drop the leaver; the last colour goes, so colours stay in seat order.
+            if (PhotonNetwork.isMasterClient && playerID.Contains(disconnectedPlayer.ID))
+            {
+                playerNames.RemoveAt(playerID.IndexOf(disconnectedPlayer.ID));
+                playerID.Remove(disconnectedPlayer.ID);
+                playerColors.RemoveAt(playerColors.Count - 1);
+            }
             // Any running lobby timer is dropped when someone leaves; a new one starts only if the
             // wait event is raised again.
             Destroy(GameObject.FindGameObjectWithTag("Timer"));
