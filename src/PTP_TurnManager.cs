@@ -99,6 +99,11 @@ public class PTP_TurnManager : Photon.PunBehaviour
         PhotonNetwork.OnEventCall += this.OnEventRecieved;
         gameHandler = GameObject.FindObjectOfType<GameHandler>();
     }
+
+    void OnDestroy()
+    {
+        PhotonNetwork.OnEventCall -= this.OnEventRecieved;
+    }
     /// <summary>
     /// Replays another player's action on this client; a payload that is not a Hashtable is
     /// ignored.
