@@ -154,14 +154,15 @@ public class GameUI_Handler : MonoBehaviour
         }
     }
     /// <summary>
-    /// Leaving a multiplayer match also counts as a loss.
+    /// Leaving a multiplayer match before its result also counts as a loss; the result panel has
+    /// counted it already.
     /// </summary>
     public void LoadLandingScene()
     {
         if(Globals.gameModeIs == Globals.GameMode.MULTIPLAYER)
         {
             gameHandlerRef.LeaveGame();
-            gameHandlerRef.AddInLoseCounter();
+            if (!winningPanel.activeInHierarchy) gameHandlerRef.AddInLoseCounter();
         }
         loadingPanel.SetActive(true);
         // The scene loads after a 2 second delay so the loading panel is visible first.
