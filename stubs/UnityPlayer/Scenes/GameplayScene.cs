@@ -184,7 +184,8 @@ namespace UnityPlayer
             return square.transform;
         }
 
-        /// <summary>A player's HUD: profile image (0), dice (1), name, rolling dice, gift button, team icon.</summary>
+        /// <summary>A player's HUD: profile image (0), dice (1), name, rolling dice, gift button, team icon (A on
+        /// the first two seats, B on the others, as GameHandler forms the teams).</summary>
         static GameObject PlayerHUD(GameObject players, string c, Colour type)
         {
             var hud = Kit.Hidden(Kit.At(players, c + "PlayerHUD"));
@@ -201,7 +202,7 @@ namespace UnityPlayer
             Kit.Text(hud, "NameLabel", "");
             Kit.Image(Kit.Hidden(Kit.At(hud, "AnimatedDice")), "dice_rolling");
             Kit.Hidden(Kit.Button(hud, "GiftBoxButton").gameObject);
-            Kit.Image(Kit.Hidden(Kit.At(hud, "TeamIcon")), "team");
+            Kit.Image(Kit.Hidden(Kit.At(hud, "TeamIcon")), type <= Colour.YELLOW ? "team_a" : "team_b");
             return hud;
         }
 
