@@ -4,6 +4,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -43,13 +44,24 @@ namespace Tests
             process.BeginOutputReadLine();
         }
 
-        /// <summary>N phones started side by side, each a guest on the main menu.</summary>
+        /// <summary>The guest's name, as the main menu shows it.</summary>
+        public string Name;
+
+        /// <summary>N phones started side by side, each a guest on the main menu. Guest names have two
+        /// random digits and the game tells players apart by name, so a phone whose name is taken is
+        /// started afresh.</summary>
         public static PlayerProcess[] Guests(int n)
         {
             var phones = new PlayerProcess[n];
             for (int i = 0; i < n; i++) phones[i] = new PlayerProcess();
             foreach (var phone in phones) phone.Until("PlayAsGuestButton").Click("PlayAsGuestButton");
-            foreach (var phone in phones) phone.Until("PlayOnlineButton");
+            for (int i = 0; i < n; i++)
+            {
+                phones[i].Name = Regex.Match(phones[i].Screen("PlayOnlineButton"), "ProfileButton/Label: \"(.*)\"").Groups[1].Value;
+                if (Array.FindIndex(phones, p => p.Name == phones[i].Name) == i) continue;
+                phones[i].Dispose();
+                phones[i--] = new PlayerProcess().Until("PlayAsGuestButton").Click("PlayAsGuestButton");
+            }
             return phones;
         }
 
