@@ -77,10 +77,7 @@ namespace UnityPlayer
             MessageBox(messageBox);
             Kit.Text(loadingPanel, "Text", "LOADING...");
 
-            var source = music.AddComponent<AudioSource>();
-            source.clip = Kit.Clip("game_music", 90);
-            source.loop = true;
-            music.AddComponent<SoundHandler>();
+            Music(music, "game_music");
 
             var sounds = managers.AddComponent<GameplaySoundHandler>();
             sounds.audioclipSet = new[] { "chip_move", "dice_roll", "power_up", "my_turn", "go_to_jail", "free_from_jail", "win", "lose", "full_house" }

@@ -148,10 +148,7 @@ namespace UnityPlayer
             MessageBox(messageBox);
             Kit.Text(loadingPanel, "Text", "LOADING...");
 
-            var source = music.AddComponent<AudioSource>();
-            source.clip = Kit.Clip("menu_music", 90);
-            source.loop = true;
-            music.AddComponent<SoundHandler>();
+            Music(music, "menu_music");
 
             managers.AddComponent<ApiController>();
             managers.AddComponent<ProfilePlayer>();
@@ -222,6 +219,15 @@ namespace UnityPlayer
                 Kit.Image(Kit.At(buy, "Icon"), "coin");
                 Kit.Image(Kit.Hidden(Kit.At(buy, "DisableImage")), "disabled");
             }
+        }
+
+        /// <summary>The looping music that SoundHandler plays and pauses, in both scenes.</summary>
+        static void Music(GameObject music, string clip)
+        {
+            var source = music.AddComponent<AudioSource>();
+            source.clip = Kit.Clip(clip, 90);
+            source.loop = true;
+            music.AddComponent<SoundHandler>();
         }
 
         /// <summary>The yes/no/ok box both scenes' scripts fill in.</summary>
