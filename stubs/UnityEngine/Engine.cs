@@ -23,7 +23,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
         static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
-        static long serial, coroutineSerial;
+        static long serial;
         static bool building;
         static float fixedTime;
         internal static AsyncOperation pendingLoad;
@@ -46,6 +46,7 @@ namespace UnityEngine
             objects = new List<GameObject>(); behaviours = new List<MonoBehaviour>();
             coroutines = new List<Coroutine>(); invokes = new List<InvokeCall>();
             destroyQueue = new List<(Object, float)>();
+            Animator.playing.Clear();
             resources.Clear();
             pendingLoad = null; activeScene = ""; fixedTime = 0;
             Time.time = 0; Time.frameCount = 0;
@@ -173,11 +174,12 @@ namespace UnityEngine
             while (fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
             {
                 fixedTime += Time.fixedDeltaTime;
-                foreach (var mb in Live()) Call(mb, "FixedUpdate");
+                CallLive("FixedUpdate");
             }
-            foreach (var mb in Live()) if (!mb.destroyed && mb.enabled && mb.owner.ActiveInHierarchy) Call(mb, "Update");
+            CallLive("Update");
 
-            foreach (var co in coroutines.OrderBy(c => c.order).ToList())
+            // The list is in start order: a coroutine is added when it starts.
+            foreach (var co in coroutines.ToList())
                 if (!co.done && co.Ready()) Step(co);
             coroutines.RemoveAll(c => c.done);
 
@@ -191,8 +193,8 @@ namespace UnityEngine
             }
             invokes.RemoveAll(c => c.cancelled || c.owner.destroyed);
 
-            foreach (var a in Find<Animator>().ToList()) a.Tick();
-            foreach (var mb in Live()) Call(mb, "LateUpdate");
+            foreach (var a in Animator.playing.ToList()) a.Tick();
+            CallLive("LateUpdate");
 
             foreach (var item in destroyQueue.Where(d => d.at <= Time.time + 1e-5f).ToList())
             {
@@ -229,8 +231,12 @@ namespace UnityEngine
             }
         }
 
-        static List<MonoBehaviour> Live() =>
-            behaviours.Where(mb => mb.started && !mb.destroyed && mb.enabled && mb.owner.ActiveInHierarchy).ToList();
+        /// <summary>Calls a per-frame method on every started script that is still live when its turn comes.</summary>
+        static void CallLive(string method)
+        {
+            foreach (var mb in behaviours.ToList())
+                if (mb.started && !mb.destroyed && mb.enabled && mb.owner.ActiveInHierarchy) Call(mb, method);
+        }
 
         /// <summary>Calls OnApplicationQuit on every live script, as Unity does when the app closes.</summary>
         public static void Quit()
@@ -250,7 +256,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.RawName + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, routine = routine, order = ++coroutineSerial };
+            var co = new Coroutine { owner = owner, routine = routine };
             coroutines.Add(co);
             Step(co);
             return co;
@@ -388,7 +394,7 @@ namespace UnityEngine
                 {
                     if (f.IsLiteral || f.IsInitOnly && script) continue;
                     if (script && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (f.Attributes.HasFlag(FieldAttributes.NotSerialized) || script && !Serializable(f.FieldType)) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || script && !Serializable(f.FieldType)) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
                 }
         }
@@ -430,7 +436,6 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal IEnumerator routine;
         internal object wait;
-        internal long order;
         internal int frame;
         internal float resumeAt;
         internal bool done;

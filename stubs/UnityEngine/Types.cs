@@ -172,9 +172,12 @@ namespace UnityEngine
     /// </summary>
     public class Animator : Behaviour
     {
+        /// <summary>The Animators whose clip is running; the frame loop ticks only these.</summary>
+        internal static readonly List<Animator> playing = new List<Animator>();
+
         public float clipLength = 0.5f;
         Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        float endsAt = -1;
+        float endsAt;
 
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
         public void SetBool(string name, bool value)
@@ -183,12 +186,17 @@ namespace UnityEngine
             if (enabled && gameObject.activeInHierarchy) Play();
         }
 
-        internal void Play() => endsAt = Time.time + clipLength;
+        internal void Play()
+        {
+            endsAt = Time.time + clipLength;
+            if (!playing.Contains(this)) playing.Add(this);
+        }
 
         internal void Tick()
         {
-            if (endsAt < 0 || !enabled || Time.time + 1e-5f < endsAt) return;
-            endsAt = -1;
+            if (destroyed || owner.isPrefab) { playing.Remove(this); return; }
+            if (!enabled || !owner.ActiveInHierarchy || Time.time + 1e-5f < endsAt) return;
+            playing.Remove(this);
             foreach (var mb in owner.components.OfType<MonoBehaviour>().ToList()) Engine.Call(mb, "OnAnimationFinished");
         }
     }
