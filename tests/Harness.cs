@@ -97,12 +97,18 @@ namespace Tests
         public static void Start()
         {
             if (process != null && !process.HasExited) return;
-            process = Process.Start(new ProcessStartInfo("dotnet", $"{Path.Combine(AppContext.BaseDirectory, "GameBackend.dll")} --port {Port}")
+            process = Serve("GameBackend.dll", Port);
+        }
+
+        /// <summary>Starts a stand-in server built beside the tests on PORT; it ends with the test run.</summary>
+        public static Process Serve(string dll, int port)
+        {
+            var server = Process.Start(new ProcessStartInfo("dotnet", $"{Path.Combine(AppContext.BaseDirectory, dll)} --port {port}")
             { RedirectStandardOutput = true, UseShellExecute = false });
-            if (!process.StandardOutput.ReadLine().Contains("listening")) throw new InvalidOperationException("backend did not start");
-            _ = process.StandardOutput.ReadToEndAsync();
-            var started = process;
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (!started.HasExited) started.Kill(); };
+            if (!server.StandardOutput.ReadLine().Contains("listening")) throw new InvalidOperationException(dll + " did not start");
+            _ = server.StandardOutput.ReadToEndAsync();
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (!server.HasExited) server.Kill(); };
+            return server;
         }
 
         public static void Restart()

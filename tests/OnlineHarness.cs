@@ -20,10 +20,7 @@ namespace Tests
             if (process != null) return;
             int port = Backend.FreePort();
             Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + port);
-            process = Process.Start(new ProcessStartInfo("dotnet", $"{Path.Combine(AppContext.BaseDirectory, "PhotonServer.dll")} --port {port}")
-            { RedirectStandardOutput = true, UseShellExecute = false });
-            if (!process.StandardOutput.ReadLine().Contains("listening")) throw new InvalidOperationException("relay did not start");
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => process.Kill();
+            process = Backend.Serve("PhotonServer.dll", port);
         }
     }
 
