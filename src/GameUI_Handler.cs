@@ -91,9 +91,11 @@ public class GameUI_Handler : MonoBehaviour
         {
             winningPanel.transform.Find("WinningPopUp/PlayersListPanel/FirstPosition/UsernameText").GetComponent<Text>().text = GetPlayerName(playerPositions[0]);
             winningPanel.transform.Find("WinningPopUp/PlayersListPanel/FirstPosition/ProfileImageBG").GetComponent<Image>().sprite = playerIconBGs_Dic[playerPositions[0]];
-            // Names are compared case-insensitively with the local profile username; a match
-            // counts as a win for this device.
-            if (GetPlayerName(playerPositions[0]).ToLower().Equals(Globals.profileDetails.Username.ToLower()))
+            // This device's player ("You" against the bots, else the profile username, ignoring
+            // case) wins when listed first; in team up every listed colour is on the winning team.
+            string myName = Globals.gameModeIs == Globals.GameMode.VS_AI ? "You" : Globals.profileDetails.Username;
+            bool isWinner = playerPositions.Take(Globals.multiplayerModeIs.Equals(Globals.MultiplayerModes.TEAM_UP) ? playerPositions.Count : 1).Any(x => GetPlayerName(x).ToLower().Equals(myName.ToLower()));
+            if (isWinner)
             {
                 Debug.Log("I am the WINNER!");
                 gameHandlerRef.AddWinningAmount();
@@ -135,7 +137,7 @@ public class GameUI_Handler : MonoBehaviour
             // Outside multiplayer the win clip always plays, whoever came first.
             if (Globals.gameModeIs == Globals.GameMode.MULTIPLAYER)
             {
-                if(GetPlayerName(playerPositions[0]).ToLower().Equals(Globals.profileDetails.Username.ToLower()))
+                if(isWinner)
                 {
                     gameplaySoundHandlerRef.PlayAudioClip(Globals.AudioClips.WIN);
                 }else

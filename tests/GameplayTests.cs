@@ -144,6 +144,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Results_YouBeatTheBots_TheWinIsSavedAndPaid()
+        {
+            var phone = Game(2, bots: true);
+            Put(phone, "BlueChip(Clone)0", "Blue_7");
+            for (int i = 1; i < 4; i++) Put(phone, "BlueChip(Clone)" + i, "BlueFullHouseSlot");
+            int coins = Globals.profileDetails.Coins;
+            Dice(1, 3);
+            phone.Click("BlueDice", 1);
+            Move(phone, "BlueChip(Clone)0", "Dice_1_Number");
+
+            Assert.Equal("You", phone.Text("FirstPosition/UsernameText"));
+            var saved = Phone.Find<DatabaseManager>().ReadTable<PlayerProfile>().Single();
+            Assert.Equal((1, 0, coins + 2 * Globals.betAmount), (saved.Wins, saved.Lose, saved.Coins));
+        }
+
+        [Fact]
         public void Release_ASixFreesAChip_ADoubleSixFreesTwo()
         {
             var phone = Game(2);

@@ -181,7 +181,7 @@ namespace Tests
                 string[] seats = { "Blue", "Yellow", "Green", "Red" };
                 foreach (var phone in phones)
                 {
-                    var screen = phone.Screen("--- Gameplay ---", 25);
+                    var screen = phone.Screen("RedPlayerHUD/NameLabel", 25);
                     for (int i = 0; i < 4; i++)
                     {
                         Assert.Equal(phones[i].Name, Label(screen, seats[i] + "PlayerHUD/NameLabel"));
@@ -201,6 +201,11 @@ namespace Tests
                     Assert.Equal(phones[0].Name, Label(screen, "FirstPosition/UsernameText"));
                     Assert.Equal(phones[1].Name, Label(screen, "Position2/UsernameText"));
                 }
+                // Both team A phones are paid the win (the HUD follows a frame after the results).
+                foreach (var i in new[] { 0, 1 }) phones[i].Until("CoinsLabel/Label: \"1050\"", 2);
+                var profile = phones[1].Click("WiningHomeButton").Until("PlayAsGuestButton").Click("PlayAsGuestButton").Until("PlayOnlineButton").Click("ProfileButton").Screen("WinsField");
+                Assert.Equal("1", Label(profile, "WinsField/ValueText"));
+                Assert.Equal("0", Label(profile, "LoseField/ValueText"));
             }
             finally
             {
