@@ -39,6 +39,16 @@ namespace Tests
         /// <summary>The square `show` prints for a chip.</summary>
         static string On(Phone phone, string chip) => Regex.Match(phone.Show(), Regex.Escape(chip) + ": chip on (\\S+)").Groups[1].Value;
 
+        /// <summary>Blue's other three chips stand in its full house and the last comes home on a 1: Blue wins.</summary>
+        static void BlueBringsTheLastChipHome(Phone phone)
+        {
+            Put(phone, "BlueChip(Clone)0", "Blue_7");
+            for (int i = 1; i < 4; i++) Put(phone, "BlueChip(Clone)" + i, "BlueFullHouseSlot");
+            Dice(1, 3);
+            phone.Click("BlueDice", 1);
+            Move(phone, "BlueChip(Clone)0", "Dice_1_Number");
+        }
+
         static bool Turn(Phone phone, string colour) => phone.Active(colour + "PlayerHUD/ProfileImage/TurnIndicator");
 
         /// <summary>Taps a chip, then one of the dice numbers under it.</summary>
@@ -126,12 +136,8 @@ namespace Tests
         public void Results_AllFourChipsHomeWins_PositionsListed_GameCounted_HomeReturnsToLanding()
         {
             var phone = Game(3);
-            Put(phone, "BlueChip(Clone)0", "Blue_7");
-            for (int i = 1; i < 4; i++) Put(phone, "BlueChip(Clone)" + i, "BlueFullHouseSlot");
             Put(phone, "GreenChip(Clone)0", "GreenFullHouseSlot");
-            Dice(1, 3);
-            phone.Click("BlueDice", 1);
-            Move(phone, "BlueChip(Clone)0", "Dice_1_Number");
+            BlueBringsTheLastChipHome(phone);
 
             Assert.Equal("Player 1", phone.Text("FirstPosition/UsernameText"));
             Assert.Equal("Player 3", phone.Text("Position2/UsernameText"));
@@ -147,12 +153,8 @@ namespace Tests
         public void Results_YouBeatTheBots_TheWinIsSavedAndPaid()
         {
             var phone = Game(2, bots: true);
-            Put(phone, "BlueChip(Clone)0", "Blue_7");
-            for (int i = 1; i < 4; i++) Put(phone, "BlueChip(Clone)" + i, "BlueFullHouseSlot");
             int coins = Globals.profileDetails.Coins;
-            Dice(1, 3);
-            phone.Click("BlueDice", 1);
-            Move(phone, "BlueChip(Clone)0", "Dice_1_Number");
+            BlueBringsTheLastChipHome(phone);
 
             Assert.Equal("You", phone.Text("FirstPosition/UsernameText"));
             var saved = Phone.Find<DatabaseManager>().ReadTable<PlayerProfile>().Single();

@@ -161,9 +161,7 @@ namespace Tests
             screen = b.Screen("WiningHomeButton");
             Assert.Equal(b.Name, Label(screen, "FirstPosition/UsernameText"));
             Assert.Equal("1250", Label(screen, "CoinsLabel/Label"));
-            screen = b.Click("WiningHomeButton").Until("PlayAsGuestButton").Click("PlayAsGuestButton").Until("PlayOnlineButton").Click("ProfileButton").Screen("WinsField");
-            Assert.Equal("1", Label(screen, "WinsField/ValueText"));
-            Assert.Equal("0", Label(screen, "LoseField/ValueText"));
+            OneWinSaved(b);
         }
 
         [Fact]
@@ -203,9 +201,7 @@ namespace Tests
                 }
                 // Both team A phones are paid the win (the HUD follows a frame after the results).
                 foreach (var i in new[] { 0, 1 }) phones[i].Until("CoinsLabel/Label: \"1050\"", 2);
-                var profile = phones[1].Click("WiningHomeButton").Until("PlayAsGuestButton").Click("PlayAsGuestButton").Until("PlayOnlineButton").Click("ProfileButton").Screen("WinsField");
-                Assert.Equal("1", Label(profile, "WinsField/ValueText"));
-                Assert.Equal("0", Label(profile, "LoseField/ValueText"));
+                OneWinSaved(phones[1]);
             }
             finally
             {
@@ -219,6 +215,14 @@ namespace Tests
             var play = new[] { "PlayOnlineButton" }.Concat(Enumerable.Repeat("PlusButton", plus)).Append("PlayButton").ToArray();
             foreach (var phone in phones) phone.Click(play).Until("Room joined!");
             foreach (var phone in phones) phone.Until("--- Gameplay ---", 25);
+        }
+
+        /// <summary>From the results back to the main menu as a guest: the profile shows one win and no loss.</summary>
+        static void OneWinSaved(PlayerProcess phone)
+        {
+            var screen = phone.Click("WiningHomeButton").Until("PlayAsGuestButton").Click("PlayAsGuestButton").Until("PlayOnlineButton").Click("ProfileButton").Screen("WinsField");
+            Assert.Equal("1", Label(screen, "WinsField/ValueText"));
+            Assert.Equal("0", Label(screen, "LoseField/ValueText"));
         }
 
         static int Timer(PlayerProcess phone, string colour) => int.Parse(Label(phone.Show(), colour + "PlayerHUD/ProfileImage/TimerLabel"));
