@@ -41,6 +41,7 @@ public class AdMobAdsHandler : MonoBehaviour
 
 
         InitializeBannerAdsEventsAndId();
+        InitializeInterstitialAdEventsAndId();
         InitializeRewardBasedVideoAdEventsAndId();
     }
 
@@ -208,11 +209,13 @@ public class AdMobAdsHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// A failed load starts the game at once; in coin mode StartGameAfterAdRewarded does nothing.
+    /// A failed load cancels the 5-second fallback and starts the game at once; in coin mode
+    /// StartGameAfterAdRewarded does nothing.
     /// </summary>
     void HandleOnRewardBasedVideoAdFailedToLoad(object sender, AdFailedToLoadEventArgs args)
     {
         Debug.Log("RewardBased Video Ads failed to load.." + args.Message);
+        CancelInvoke("StartGameAfterAdRewarded");
         StartGameAfterAdRewarded();
     }
 
@@ -266,6 +269,7 @@ public class AdMobAdsHandler : MonoBehaviour
     public void REQ_RewardBasedVideoAd(RewardedAdRequestMode requestMode)
     {
         rewardedAdRequestModeIs = requestMode;
+        isAdRewarded = false;
         LoadRewardBasedVideoAd();
     }
 

@@ -68,9 +68,18 @@ public class ApiController : MonoBehaviour
         if (string.IsNullOrEmpty(wwwRequest.error))
         {
             Debug.Log(" RESPONSE FROM : " + EndPointName);
-            T2 response = JsonConvert.DeserializeObject<T2>(wwwRequest.text);
+            T2 response = default(T2);
+            string parseError = string.Empty;
+            try
+            {
+                response = JsonConvert.DeserializeObject<T2>(wwwRequest.text);
+            }
+            catch (JsonException e)
+            {
+                parseError = e.Message;
+            }
             Debug.Log(" RES : " + response);
-            local.Invoke(true, response, string.Empty);
+            local.Invoke(parseError == string.Empty, response, parseError);
         }
         else
         {
@@ -84,6 +93,7 @@ public class ApiController : MonoBehaviour
                 
             }
         }
+        wwwRequest.Dispose();
         if (uI_HadlerObject != null)
         {
             uI_HadlerObject.DisableLoadingPanel();

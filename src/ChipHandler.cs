@@ -335,8 +335,9 @@ public class ChipHandler : MonoBehaviour
             else
             {
                 // Chips on the final stretch keep the values already set by
-                // SetMovesForFullHousePath. Nothing is read from Globals here.
-                if (IsInFullHousePath)
+                // SetMovesForFullHousePath, while they are valid to move. Nothing is read from
+                // Globals here.
+                if (IsInFullHousePath && IsValidToMove)
                 {
                     Debug.Log("Chip is on FULL HOUSE SLOT.");
                 }

@@ -24,9 +24,17 @@ public class DataService
 
             while (!loadDB.isDone) { }
 
-            // then save to Application.persistentDataPath
-            File.WriteAllBytes(_dbPath, loadDB.bytes);
-            Debug.Log("Database written");
+            // then save to Application.persistentDataPath, unless the load failed
+            if (string.IsNullOrEmpty(loadDB.error))
+            {
+                File.WriteAllBytes(_dbPath, loadDB.bytes);
+                Debug.Log("Database written");
+            }
+            else
+            {
+                Debug.Log("Database not loaded: " + loadDB.error);
+            }
+            loadDB.Dispose();
         }
         var dbPath = _dbPath;
         connection = new SQLiteConnection(dbPath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, false);

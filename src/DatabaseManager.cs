@@ -5,7 +5,13 @@ using UnityEngine;
 
 public class DatabaseManager : MonoBehaviour
 {
-    public DataService dataServiceHandler = new DataService("2D_LudoGame.db");
+    public DataService dataServiceHandler;
+
+    // The data path may not be read while Unity constructs the component, so the service is made here.
+    private void Awake()
+    {
+        dataServiceHandler = new DataService("2D_LudoGame.db");
+    }
 
     public IEnumerable<T> ReadTable<T>() where T : new()
     {

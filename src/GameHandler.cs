@@ -598,7 +598,7 @@ public class GameHandler : MonoBehaviour
                     hash.Add("PlayerId", PhotonNetwork.player.ID);
                     hash.Add("SharedWith", previousturn);
                     gameLogic.SendEventToOtherPlayers(hash, 11, false, false);
-                    chipsHavingTurn = FindObjectsOfType<ChipHandler>().Where(x => x.typeIs == Globals.isTurn).Reverse();
+                    chipsHavingTurn = FindObjectsOfType<ChipHandler>().Where(x => x.typeIs == Globals.isTurn && !x.IsInFullHouseSlot).Reverse();
                 }
             }
 

@@ -361,9 +361,9 @@ public class PTP_TurnManager : Photon.PunBehaviour
                 }
 
                 bool limit = false;
-                // Passes over disconnected players: each disconnected id moves the turn to the id
-                // after it, and the loop stops at the first live player found after one. For
-                // example, with ids [1,2,3] and 2 disconnected, the turn ends up on 3.
+                // Passes over disconnected players: a disconnected id that holds the turn moves it
+                // to the id after it, and the loop stops at the first live player found after one.
+                // For example, with ids [1,2,3] and 2 disconnected, the turn ends up on 3.
                 foreach (int playerId in playerIdsList)
                 {
                     // Player ids are cast straight to colours to find that player's dice.
@@ -371,7 +371,7 @@ public class PTP_TurnManager : Photon.PunBehaviour
                     RollDice diceComp = FindObjectsOfType<RollDice>().ToList().
                           Find(delegate (RollDice x) { return x.typeIs == playerColor; });
 
-                    if (diceComp!=null && diceComp.IsDisconnectedFromServer) {
+                    if (diceComp!=null && diceComp.IsDisconnectedFromServer && playerId == Turn) {
                         limit = true;
                         Debug.Log(" $$ This player is disconnected. == " + diceComp.typeIs);
                         id = playerIdsList.FindIndex(X => X == playerId);

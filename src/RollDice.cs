@@ -70,9 +70,9 @@ public class RollDice : MonoBehaviour
 		{
 			buttonComponent.onClick.AddListener(() =>
 			{
-				// A click only rolls when the shared turn matches this dice's colour, so clicks on
-				// other seats do nothing.
-				if (typeIs.Equals(Globals.isTurn))
+				// A click only rolls when the turn (Globals.turn in multiplayer, Globals.isTurn
+				// otherwise) matches this dice's colour, so clicks on other seats do nothing.
+				if (typeIs.Equals(Globals.gameModeIs == Globals.GameMode.MULTIPLAYER ? Globals.turn : Globals.isTurn))
 				{
 					rollingDiceCoroutine = RollTheDice();
 					StartCoroutine(rollingDiceCoroutine);

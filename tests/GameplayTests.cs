@@ -258,6 +258,12 @@ namespace Tests
             Assert.Equal("BlueFullHouseSlot", On(phone, "BlueChip(Clone)0"));
             // The six left over frees a chip, which stays on the start square: no die is left.
             Assert.Equal("BlueStartSlot", On(phone, "BlueChip(Clone)3"));
+
+            // While another chip moves, a chip on its final stretch offers no numbers.
+            Put(phone, "BlueChip(Clone)1", "Blue_1");
+            Dice(1, 2);
+            phone.Click("BlueDice", 1.5f).Click("BlueChip(Clone)3").Click("BlueChip(Clone)3/TotalDiceNumberDialog/TotalNumber").Click("BlueChip(Clone)1");
+            Assert.False(phone.Active("BlueChip(Clone)1/DiceNumberDialog"));
         }
 
         [Fact]

@@ -209,6 +209,22 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void ThreePlayers_TheLastLeavesMidGame_TheTurnGoesToTheLiveNextPlayer()
+        {
+            var p = PlayerProcess.Guests(3);
+            using var a = p[0];
+            using var b = p[1];
+            using var c = p[2];
+            Meet(1, a, b, c);
+            a.Until("BluePlayerHUD/BlueDice: button\n");
+            Thread.Sleep(10000);
+            c.Dispose();
+            a.Until(c.Name + " Disconnected!");
+            PlayTurn(a, "Blue");
+            b.Until("YellowPlayerHUD/YellowDice: button\n");
+        }
+
         /// <summary>Each phone in turn plays online with PLUS clicks on the bet; all meet in Gameplay.</summary>
         static void Meet(int plus, params PlayerProcess[] phones)
         {

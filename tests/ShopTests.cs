@@ -69,6 +69,7 @@ namespace Tests
         {
             Phone phone = null;
             Assert.Contains("banner shown", Phone.Console(() => phone = Phone.Guest()));
+            Assert.Contains("interstitial shown", Phone.Console(() => Phone.Find<AdMobAdsHandler>().REQ_InterstitialAd()));
             Assert.Contains("banner destroyed", Phone.Console(() => phone.Click("PlayLocalButton").Click("PassAndPlayButton")));
         }
 

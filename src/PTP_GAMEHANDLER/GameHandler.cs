@@ -30,9 +30,9 @@ namespace PTP_GAMEHANDLER
 		/// </summary>
 		public bool CanStart { get { Debug.Log(" CanStart have :: "+playersInTheGame.Count); return playersInTheGame.Count >= ((Globals.multiplayerModeIs.Equals(Globals.MultiplayerModes.TEAM_UP))?4:2); } }
 		/// <summary>
-		/// Uses time of day, so a game that runs across midnight gives a negative duration.
+		/// Seconds since StartGame, counted from the full date and time.
 		/// </summary>
-		public double GameplayDuration { get { return DateTime.Now.TimeOfDay.TotalSeconds - startingTime; } }
+		public double GameplayDuration { get { return TimeSpan.FromTicks(DateTime.Now.Ticks).TotalSeconds - startingTime; } }
 		#endregion
 		#endregion
 
@@ -53,7 +53,7 @@ namespace PTP_GAMEHANDLER
 		#region Public Methods
 		public void StartGame()
 		{
-			startingTime = DateTime.Now.TimeOfDay.TotalSeconds;
+			startingTime = TimeSpan.FromTicks(DateTime.Now.Ticks).TotalSeconds;
 			// Only the master client writes the room properties and loads the level; other clients
 			// follow through PhotonNetwork.
 			if (PhotonNetwork.isMasterClient)

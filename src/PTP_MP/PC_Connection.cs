@@ -47,7 +47,7 @@ namespace PTP_MP
         // Use this for initialization
         void Start()
         {
-            // Subscribed once here and never removed, so this handler keeps receiving events for
+            // Subscribed once here and removed in OnDestroy, so this handler receives events for
             // as long as the object lives.
             PhotonNetwork.OnEventCall += this.OnEventRecievedInLobby;
             DontDestroyOnLoad(gameObject);
@@ -62,7 +62,10 @@ namespace PTP_MP
             Connect();
         }
 
-        
+        void OnDestroy()
+        {
+            PhotonNetwork.OnEventCall -= this.OnEventRecievedInLobby;
+        }
 
         /// <summary>
         /// If already connected, this skips straight to a random join filtered on the same three
@@ -128,9 +131,10 @@ namespace PTP_MP
         {
             base.OnConnectionFail(cause);
             // Records when the connection was lost and retries every 2 seconds until the invoke is
-            // cancelled; only an empty room list cancels it.
+            // cancelled by joining a room or by an empty room list.
             reconnect = true;
             disconnectionTime = Time.time;
+            CancelInvoke("TryReconnecting");
             InvokeRepeating("TryReconnecting", 2f, 2f);
         }
         void TryReconnecting()
@@ -263,6 +267,7 @@ namespace PTP_MP
         public override void OnJoinedRoom()
         {
             Debug.Log("OnRoom Joined");
+            CancelInvoke("TryReconnecting");
             gameHndlr.AddPlayer = PhotonNetwork.player;
             SetRoomStatusLabelInUI();
             String currentStatus = String.Empty;
@@ -437,7 +442,7 @@ namespace PTP_MP
 
            
 
-            base.OnPhotonPlayerConnected(disconnectedPlayer);
+            base.OnPhotonPlayerDisconnected(disconnectedPlayer);
         }
 
         public override void OnMasterClientSwitched(PhotonPlayer newMasterClient)
@@ -482,8 +487,7 @@ namespace PTP_MP
                     }
                     Debug.Log(" Joining Room with : " + room.CustomProperties["RoomType"] + " : " + room.CustomProperties["BetAmount"]+ " : " + room.CustomProperties["PrivateTableCode"]);
                     // A room matches only when mode, bet and code all match; the code comparison
-                    // ignores case. Every matching room triggers a JoinRoom call, not just the
-                    // first.
+                    // ignores case. Only the first matching room is joined.
                     if (room.CustomProperties["RoomType"].ToString() == Globals.multiplayerModeIs.ToString() && room.CustomProperties["BetAmount"].ToString() == (Globals.multiplayerModeIs.Equals(Globals.MultiplayerModes.TEAM_UP) ? "0" : Globals.betAmount.ToString()) && room.CustomProperties["PrivateTableCode"].ToString().ToLower() == (Globals.multiplayerModeIs.Equals(Globals.MultiplayerModes.PRIVATE_TABLE) ? Globals.privateRoomCode : "NONE").ToLower())
                     {
                         gameHndlr.RoomName = room.Name;
@@ -493,6 +497,7 @@ namespace PTP_MP
 
                         PhotonNetwork.JoinRoom(gameHndlr.RoomName);
                         joinRoom = true;
+                        break;
                     }
                 }
 
