@@ -302,8 +302,8 @@ public class GameUI_Handler : MonoBehaviour
         // Any value other than the two handled power-ups leaves powerUp null, so its transform
         // access below throws.
         PlaySoundClip(clipToPlay);
-        // The field is kept so the coroutine can stop itself by reference; starting another
-        // overwrites it.
+        // The field is kept so the coroutine can take its own reference and stop itself; starting
+        // another overwrites it.
         animatePowerUpCoroutine = AnimatePowerUp(1, powerUp.transform);
         StartCoroutine(animatePowerUpCoroutine);
     }
@@ -371,6 +371,8 @@ public class GameUI_Handler : MonoBehaviour
     /// </summary>
     private IEnumerator AnimatePowerUp(float time, Transform powerUpToAnimate)
     {
+        // The field holds this coroutine while it starts; a later power-up overwrites it.
+        IEnumerator thisCoroutine = animatePowerUpCoroutine;
         float i = 0f;
         while (i < 1f)
         {
@@ -379,7 +381,7 @@ public class GameUI_Handler : MonoBehaviour
             yield return null;
         }
         yield return new WaitForSeconds(time);
-        StopCoroutine(animatePowerUpCoroutine);
+        StopCoroutine(thisCoroutine);
     }
     private IEnumerator LoadLandingSceneCoroutine()
     {

@@ -203,8 +203,9 @@ public class Globals
     {
         get
         {
+            // After the fourth colour the next game starts again from the first.
             if (index == listOfColors.Count)
-                return ChipColorType.DEFAULT;
+                index = 0;
 
             return listOfColors[index++];
         }
