@@ -79,7 +79,7 @@ public class ApiController : MonoBehaviour
                 parseError = e.Message;
             }
             Debug.Log(" RES : " + response);
-            local.Invoke(parseError == string.Empty, response, parseError);
+            local.Invoke(response != null, response, parseError);
         }
         else
         {

@@ -1,4 +1,10 @@
 using System.Linq;
+using System.Collections.Generic;
+using System.Net;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using UnityEngine.UI;
 using Xunit;
 
@@ -44,6 +50,35 @@ namespace Tests
             Assert.Equal(name, saved.Username);
             Assert.NotEmpty(saved.AccessToken);
             Assert.Equal(21, Globals.giftDetails.Count);
+        }
+
+        [Fact]
+        public async Task LogIn_AnAnswerThatIsNotJson_ShowsTheConnectionMessage_AndClosesTheLoadingPanel()
+        {
+            // In the backend's place, a server that answers 200 with a web page, then with nothing.
+            Backend.Stop();
+            var bodies = new Queue<string>(new[] { "<html>Service Unavailable</html>", "" });
+            var builder = WebApplication.CreateSlimBuilder();
+            builder.WebHost.ConfigureKestrel(o => o.Listen(IPAddress.Loopback, Backend.Port));
+            await using var server = builder.Build();
+            server.Run(ctx => ctx.Response.WriteAsync(bodies.Dequeue()));
+            await server.StartAsync();
+            try
+            {
+                var phone = Phone.Landing().Click("LoginButton");
+                while (bodies.Count > 0)
+                {
+                    phone.LogIn("someone", "pw");
+                    Assert.StartsWith("CONNECTION LOST!", phone.Text(Box));
+                    Assert.False(phone.Active("LoadingPanel"));
+                    phone.Click("OkButton");
+                }
+            }
+            finally
+            {
+                await server.StopAsync();
+                Backend.Start();
+            }
         }
 
         [Fact]

@@ -113,9 +113,14 @@ namespace Tests
 
         public static void Restart()
         {
-            process.Kill();
-            process.WaitForExit();
+            Stop();
             Start();
+        }
+
+        public static void Stop()
+        {
+            process?.Kill();
+            process?.WaitForExit();
         }
 
         public static int FreePort()
