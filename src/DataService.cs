@@ -32,7 +32,11 @@ public class DataService
             }
             else
             {
+                // Opening would create an empty database here, which every later start would keep,
+                // so nothing is opened and the next start copies the database again.
                 Debug.Log("Database not loaded: " + loadDB.error);
+                loadDB.Dispose();
+                return;
             }
             loadDB.Dispose();
         }

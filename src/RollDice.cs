@@ -187,14 +187,17 @@ public class RollDice : MonoBehaviour
 			gameLogic.SendEventToOtherPlayers(hashTable, PTP_TurnManager.rollingDice, false,false);
 		}
 
+		// The faces shown are the numbers of this roll: a move received meanwhile may already have
+		// used a die and set it to 0 in Globals.
+		int diceNumber_1 = Globals.dice_1Number, diceNumber_2 = Globals.dice_2Number;
 		PlayDiceSound();
 		yield return new WaitForSeconds(.65f);
 		animatedDice.SetActive(false);
 		dice_1.gameObject.SetActive(true);
 		dice_2.gameObject.SetActive(true);
 		// diceSet needs six sprites in face order; a value of 6 reads index 5.
-		dice_1.sprite = diceSet[Globals.dice_1Number - 1];
-		dice_2.sprite = diceSet[Globals.dice_2Number - 1];
+		dice_1.sprite = diceSet[diceNumber_1 - 1];
+		dice_2.sprite = diceSet[diceNumber_2 - 1];
 		buttonComponent.interactable = false;
 		StopCoroutine(rollingDiceCoroutine);
 		if (forward)

@@ -43,6 +43,12 @@ namespace Tests
             c.Click("PlayOnlineButton", "PlusButton", "PlusButton", "PlayButton").Until("Room joined!");
             foreach (var phone in p)
                 Assert.DoesNotContain("Seat2/Player", phone.Show());
+
+            // A started game closes its room, so a later player at that bet opens its own.
+            b.Click("DissconnectButton", "PlayOnlineButton", "PlusButton", "PlusButton", "PlayButton");
+            foreach (var phone in new[] { b, c }) phone.Until("--- Gameplay ---", 25);
+            a.Click("DissconnectButton", "PlayOnlineButton", "PlusButton", "PlusButton", "PlayButton").Until("Room joined!").Send("wait 2");
+            Assert.Contains("Seat1/Player/NameLabel: \"You\"", a.Show());
         }
 
         [Fact]

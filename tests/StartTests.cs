@@ -20,6 +20,15 @@ namespace Tests
             Assert.True(File.Exists(Path.Combine(phone.Data, "2D_LudoGame.db")));
             Assert.True(PlayerPrefs.HasKey("DeviceToken"));
             Assert.True(phone.Active("LandingPanel/PlayAsGuestButton"));
+
+            // A start that can't read the shipped database leaves none behind; the next start copies it.
+            var data = Application.dataPath;
+            Application.dataPath = Path.Combine(phone.Data, "no-app");
+            phone = new Phone();
+            phone.Player.Wait(2.5f);
+            Assert.False(File.Exists(Path.Combine(phone.Data, "2D_LudoGame.db")));
+            Application.dataPath = data;
+            Assert.True(phone.Restart().Wait(2.5f).Active("LandingPanel/PlayAsGuestButton"));
         }
 
         [Fact]

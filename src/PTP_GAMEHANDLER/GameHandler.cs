@@ -54,10 +54,11 @@ namespace PTP_GAMEHANDLER
 		public void StartGame()
 		{
 			startingTime = TimeSpan.FromTicks(DateTime.Now.Ticks).TotalSeconds;
-			// Only the master client writes the room properties and loads the level; other clients
-			// follow through PhotonNetwork.
+			// Only the master client closes the room to newcomers, writes the room properties and
+			// loads the level; other clients follow through PhotonNetwork.
 			if (PhotonNetwork.isMasterClient)
 			{
+				PhotonNetwork.room.IsOpen = false;
 				ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
 				hashtable.Add("PlayerList", FindObjectOfType<PTP_MP.PC_Connection>().playerNames.ToArray());
 				hashtable.Add("PlayerIDs", FindObjectOfType<PTP_MP.PC_Connection>().playerID.ToArray());

@@ -112,6 +112,13 @@ public class Room : RoomInfo
         PhotonNetwork.Merge(CustomProperties, propertiesToSet);
         if (this == PhotonNetwork.room) PhotonNetwork.SetRoomProperties(propertiesToSet);
     }
+
+    /// <summary>A closed room takes no newcomers (a rejoin still gets in) and leaves the lobby list.</summary>
+    public new bool IsOpen
+    {
+        get => base.IsOpen;
+        set { base.IsOpen = value; if (this == PhotonNetwork.room) PhotonNetwork.SetRoomOpen(value); }
+    }
 }
 
 public class PhotonStream { }

@@ -125,6 +125,7 @@ public static class PhotonNetwork
     }
 
     internal static void SetRoomProperties(Hashtable props) => Send("props", new JObject { ["props"] = Wire(props) });
+    internal static void SetRoomOpen(bool open) => Send("open", new JObject { ["open"] = open });
 
     internal static void Merge(Hashtable into, Hashtable props)
     {

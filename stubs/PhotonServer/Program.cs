@@ -134,6 +134,11 @@ static class Relay
                 foreach (var other in room.Players.Values) other.Send(new JObject { ["ev"] = "props", ["props"] = changed });
                 if (changed.Properties().Any(pr => room.Lobby.Contains(pr.Name))) Lists();
                 break;
+            case "open":
+                if (room == null) break;
+                room.Open = (bool)m["open"];
+                Lists();
+                break;
             case "raise":
                 if (room == null) break;
                 var ev = new JObject { ["ev"] = "event", ["code"] = m["code"], ["content"] = m["content"], ["sender"] = peer.Actor };
@@ -190,11 +195,12 @@ static class Relay
         Lists();
     }
 
-    /// <summary>The visible rooms with their lobby-listed properties, to every client in the lobby.</summary>
+    /// <summary>The rooms a newcomer can join (visible, open, not full; Photon lists no others) with their
+    /// lobby-listed properties, to every client in the lobby.</summary>
     static JObject List() => new JObject
     {
         ["ev"] = "list",
-        ["rooms"] = new JArray(rooms.Values.Where(r => r.Visible).Select(r => new JObject
+        ["rooms"] = new JArray(rooms.Values.Where(r => r.Visible && r.Open && (r.Max == 0 || r.Players.Count < r.Max)).Select(r => new JObject
         {
             ["name"] = r.Name, ["max"] = r.Max, ["count"] = r.Players.Count, ["open"] = r.Open,
             ["props"] = new JObject(r.Props.Properties().Where(pr => r.Lobby.Contains(pr.Name))),
