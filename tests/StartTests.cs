@@ -24,10 +24,16 @@ namespace Tests
             // A start that can't read the shipped database leaves none behind; the next start copies it.
             var data = Application.dataPath;
             Application.dataPath = Path.Combine(phone.Data, "no-app");
-            phone = new Phone();
-            phone.Player.Wait(2.5f);
-            Assert.False(File.Exists(Path.Combine(phone.Data, "2D_LudoGame.db")));
-            Application.dataPath = data;
+            try
+            {
+                phone = new Phone();
+                phone.Player.Wait(2.5f);
+                Assert.False(File.Exists(Path.Combine(phone.Data, "2D_LudoGame.db")));
+            }
+            finally
+            {
+                Application.dataPath = data;
+            }
             Assert.True(phone.Restart().Wait(2.5f).Active("LandingPanel/PlayAsGuestButton"));
         }
 

@@ -56,6 +56,9 @@ class Room
     public readonly SortedDictionary<int, Peer> Players = new SortedDictionary<int, Peer>();
     public readonly List<(int actor, JObject ev)> Cache = new List<(int, JObject)>();
     public readonly Dictionary<int, DateTime> Left = new Dictionary<int, DateTime>();
+
+    /// <summary>A newcomer can join it: visible, open, not full (Photon's lobby lists no others).</summary>
+    public bool Joinable => Visible && Open && (Max == 0 || Players.Count < Max);
 }
 
 static class Relay
@@ -121,7 +124,7 @@ static class Relay
             case "random":
                 int max = (int)m["max"];
                 var filter = (JObject)m["props"];
-                room = room != null ? null : rooms.Values.FirstOrDefault(r => r.Open && r.Visible && (r.Max == 0 || r.Players.Count < r.Max) && (max == 0 || r.Max == max)
+                room = room != null ? null : rooms.Values.FirstOrDefault(r => r.Joinable && (max == 0 || r.Max == max)
                     && filter.Properties().All(f => JToken.DeepEquals(r.Props[f.Name], f.Value)));
                 if (room == null) Fail(peer, op, 32760, "No match found");
                 else Join(peer, room, 0, false);
@@ -195,12 +198,11 @@ static class Relay
         Lists();
     }
 
-    /// <summary>The rooms a newcomer can join (visible, open, not full; Photon lists no others) with their
-    /// lobby-listed properties, to every client in the lobby.</summary>
+    /// <summary>The joinable rooms with their lobby-listed properties, to every client in the lobby.</summary>
     static JObject List() => new JObject
     {
         ["ev"] = "list",
-        ["rooms"] = new JArray(rooms.Values.Where(r => r.Visible && r.Open && (r.Max == 0 || r.Players.Count < r.Max)).Select(r => new JObject
+        ["rooms"] = new JArray(rooms.Values.Where(r => r.Joinable).Select(r => new JObject
         {
             ["name"] = r.Name, ["max"] = r.Max, ["count"] = r.Players.Count, ["open"] = r.Open,
             ["props"] = new JObject(r.Props.Properties().Where(pr => r.Lobby.Contains(pr.Name))),
