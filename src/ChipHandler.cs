@@ -403,7 +403,7 @@ public class ChipHandler : MonoBehaviour
             hashTable.Add("Name", gameObject.name);
             hashTable.Add("PlayerId", PhotonNetwork.player.ID);
 
-            gameLogic.SendEventToOtherPlayers(hashTable, 3);
+            gameLogic.SendEventToOtherPlayers(hashTable, PTP_TurnManager.selectingChip);
         }
 
         // A computer chip hands itself to its AI_Handler, which then picks one of the shown
@@ -558,7 +558,7 @@ public class ChipHandler : MonoBehaviour
                 hashTable.Add("PlayerId", PhotonNetwork.player.ID);
             }
 
-            gameLogic.SendEventToOtherPlayers(hashTable, 4);
+            gameLogic.SendEventToOtherPlayers(hashTable, PTP_TurnManager.movingChip);
         }
 
         isMoving = true;
@@ -780,7 +780,7 @@ public class ChipHandler : MonoBehaviour
             hashTable.Add("Name", gameObject.name);
             hashTable.Add("PlayerId", PhotonNetwork.player.ID);
 
-            gameLogic.SendEventToOtherPlayers(hashTable, 6);
+            gameLogic.SendEventToOtherPlayers(hashTable, PTP_TurnManager.capturingChip);
         }
 
     }
@@ -1001,7 +1001,7 @@ public class ChipHandler : MonoBehaviour
             hashTable.Add("Name", gameObject.name);
             hashTable.Add("PlayerId", PhotonNetwork.player.ID);
 
-            gameLogic.SendEventToOtherPlayers(hashTable, 4);
+            gameLogic.SendEventToOtherPlayers(hashTable, PTP_TurnManager.movingChip);
         }
     }
 

@@ -387,7 +387,7 @@ public class GameHandler : MonoBehaviour
         hash.Add("PlayerId", PhotonNetwork.player.ID);
         // Event 7 carries the bonus state so the receiving peers can tell whether the same player
         // rolls again.
-        gameLogic.SendEventToOtherPlayers(hash, 7, true, IsTurnBonus);
+        gameLogic.SendEventToOtherPlayers(hash, PTP_TurnManager.turnComplete, true, IsTurnBonus);
        
     }
 
@@ -424,7 +424,7 @@ public class GameHandler : MonoBehaviour
             Debug.Log(" sendingPlayerIndex :: " + hash["sendingPlayerIndex"]);
             Debug.Log("==========================");
 
-            gameLogic.SendEventToOtherPlayers(hash, 14, false,false);
+            gameLogic.SendEventToOtherPlayers(hash, PTP_TurnManager.sendingGift, false,false);
         }
         #endregion
     }
@@ -492,7 +492,7 @@ public class GameHandler : MonoBehaviour
             hash.Add("PlayerId", PhotonNetwork.player.ID);
             // Event 10 is sent only when forward is true. The receiving side passes false, so the
             // result is not broadcast again.
-            gameLogic.SendEventToOtherPlayers(hash, 10, false, false);
+            gameLogic.SendEventToOtherPlayers(hash, PTP_TurnManager.gameover, false, false);
         }
 
     }
@@ -597,7 +597,7 @@ public class GameHandler : MonoBehaviour
                     ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
                     hash.Add("PlayerId", PhotonNetwork.player.ID);
                     hash.Add("SharedWith", previousturn);
-                    gameLogic.SendEventToOtherPlayers(hash, 11, false, false);
+                    gameLogic.SendEventToOtherPlayers(hash, PTP_TurnManager.shareMovesInTeamBased, false, false);
                     chipsHavingTurn = FindObjectsOfType<ChipHandler>().Where(x => x.typeIs == Globals.isTurn && !x.IsInFullHouseSlot).Reverse();
                 }
             }
@@ -709,7 +709,7 @@ public class GameHandler : MonoBehaviour
             string[]  playerIDs = FindObjectsOfType<ChipHandler>().Where(chipHandler => chipHandler.typeIs == Globals.isTurn && chipHandler.IsValidToMove == true).Select(chipHandler => chipHandler.name).ToArray();
             hash.Add("PlayerId", PhotonNetwork.player.ID);
             hash.Add("ChipsValidToMove", playerIDs);
-            gameLogic.SendEventToOtherPlayers(hash, 9, false, false);
+            gameLogic.SendEventToOtherPlayers(hash, PTP_TurnManager.enableChipTurnIndicator, false, false);
         }
     }
     
@@ -722,7 +722,7 @@ public class GameHandler : MonoBehaviour
             IsTurnBonus = true;
             ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
             hash.Add("PlayerId", PhotonNetwork.player.ID);
-            gameLogic.SendEventToOtherPlayers(hash, 8, false, false);
+            gameLogic.SendEventToOtherPlayers(hash, PTP_TurnManager.turnBonus, false, false);
         }
     }
 
@@ -731,8 +731,7 @@ public class GameHandler : MonoBehaviour
         if (Globals.gameModeIs == Globals.GameMode.MULTIPLAYER && forward) {
             ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
             hash.Add("PlayerId", PhotonNetwork.player.ID);
-            // Event 12 means double six and event 13 means extra chance.
-            gameLogic.SendEventToOtherPlayers(hash, (selectedPowerUp.Equals(Globals.PowerUps.DOUBLE_SIX_DICE)) ? (byte)12 : (byte)13, false, false);
+            gameLogic.SendEventToOtherPlayers(hash, (selectedPowerUp.Equals(Globals.PowerUps.DOUBLE_SIX_DICE)) ? PTP_TurnManager.doubleSixPowerUp : PTP_TurnManager.extraChancePowerUp, false, false);
         }
     }
 
