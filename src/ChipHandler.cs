@@ -14,7 +14,7 @@ public class ChipHandler : MonoBehaviour
 	private Transform _diceNumberParent;        // Holds child transform for the dice one, dice two and total value
 	private Transform _totalDiceNumberDialogBox;
 
-    private int _num;                               // Holds the count till the chip move to position..
+    private int _stepsLeft;                         // Holds the count till the chip move to position..
     private string _parentName;                     // Holds the chip's parent (Slot) name.
 
     private GameObject turnIndicator;               // Holds the turn indication object.
@@ -294,7 +294,7 @@ public class ChipHandler : MonoBehaviour
         // Boxes on every chip of the turn colour are hidden first, so only the chip just clicked
         // shows choices.
         DisableDialogBoxes();
-        SetClipParentToLastSibling();
+        SetChipParentToLastSibling();
 
         if (IsInHome && IsValidToMove)
         {
@@ -439,7 +439,7 @@ public class ChipHandler : MonoBehaviour
 	/// This function fixes the problem.
 	/// ** Only indicates the last sibling. No parenting takes place at all.. **
 	/// </summary>
-	private void SetClipParentToLastSibling()
+	private void SetChipParentToLastSibling()
 	{
         if (transform.parent.name.Contains("ChipsContainer"))
         {
@@ -547,8 +547,8 @@ public class ChipHandler : MonoBehaviour
     /// <param name="diceNumber"></param>
     private void MoveChip(int diceNumber, bool forward = true)
     {
-        // _num holds the steps still to take. MoveToPosition uses one step per run.
-        _num = diceNumber;
+        // _stepsLeft holds the steps still to take. MoveToPosition uses one step per run.
+        _stepsLeft = diceNumber;
 
         if (Globals.gameModeIs == Globals.GameMode.MULTIPLAYER && forward)
         {
@@ -579,7 +579,7 @@ public class ChipHandler : MonoBehaviour
 	{
 		// The step is counted before moving, so a diceNumber of 3 gives exactly three slot
 		// changes.
-		_num--;
+		_stepsLeft--;
 
         PlaySoundClip(Globals.AudioClips.CHIP_MOVEMENT);
 
@@ -603,7 +603,7 @@ public class ChipHandler : MonoBehaviour
 
 		yield return new WaitForSeconds(timeToMove);
 
-        if (_num > 0)
+        if (_stepsLeft > 0)
         {
             StopCoroutine(moveToPositionCoroutine);
             moveToPositionCoroutine = MoveToPosition(0.1f, forward);
@@ -665,7 +665,7 @@ public class ChipHandler : MonoBehaviour
                 transform.SetParent(nextSlot);
             }
 
-            SetClipParentToLastSibling();
+            SetChipParentToLastSibling();
         }
     }
 
@@ -799,7 +799,7 @@ public class ChipHandler : MonoBehaviour
         Transform _previousSlot = transform.parent.GetComponent<Slot>().previousSloat;
 
         transform.SetParent(_previousSlot);
-        SetClipParentToLastSibling();
+        SetChipParentToLastSibling();
 
         Vector3 currentPos = transform.localPosition;
 
@@ -1109,28 +1109,28 @@ public class ChipHandler : MonoBehaviour
     /// <param name="selectedDiceNumber"></param>
     public void ClickOnTheAI_ChipDiceNumber(AI_Handler.DiceNumberOptions selectedDiceNumber)
     {
-        int num = 0;
+        int diceNumber = 0;
         GameObject buttonObj = null;
 
         if (selectedDiceNumber == AI_Handler.DiceNumberOptions.DICE_ONE)
         {
-            num = diceOneNumber;
+            diceNumber = diceOneNumber;
             buttonObj = _diceNumberParent.GetChild(0).gameObject;
         }
         else if (selectedDiceNumber == AI_Handler.DiceNumberOptions.DICE_TWO)
         {
-            num = diceTwoNumber;
+            diceNumber = diceTwoNumber;
             buttonObj = _diceNumberParent.GetChild(1).gameObject;
         }
         else if (selectedDiceNumber == AI_Handler.DiceNumberOptions.DICE_TOTAL)
         {
-            num = totalDiceNumber;
+            diceNumber = totalDiceNumber;
             buttonObj = _totalDiceNumberDialogBox.GetChild(0).gameObject;
         }
 
         // The press goes out with forward left true, so a computer move is sent to other players
         // like a human one.
-        OnDiceNumberClicked(num, buttonObj);
+        OnDiceNumberClicked(diceNumber, buttonObj);
     }
 
 }

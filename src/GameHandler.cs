@@ -236,8 +236,8 @@ public class GameHandler : MonoBehaviour
         List<string> playerList = new List<string>();
 
         if (Globals.gameModeIs == Globals.GameMode.MULTIPLAYER) {
-            string [] playerIDs = (string [])PhotonNetwork.room.CustomProperties["PlayerList"];
-            playerList = new List<string>(playerIDs);
+            string [] playerNames = (string [])PhotonNetwork.room.CustomProperties["PlayerList"];
+            playerList = new List<string>(playerNames);
             Debug.Log("===================");
             Debug.Log("Connected Player : ");
             Debug.Log("-------------------");
@@ -574,7 +574,7 @@ public class GameHandler : MonoBehaviour
             Globals.isTurn = Globals.ChipColorType.DEFAULT;
         }
         else {
-            bool chKeBChyd = true;
+            bool checkForValidMoves = true;
             foreach (ChipHandler ch in FindObjectsOfType<ChipHandler>().Where(X=>X.typeIs.Equals(Globals.isTurn))) {
                 ch.IsValidToMove = false;
             }
@@ -632,7 +632,7 @@ public class GameHandler : MonoBehaviour
                     // A single six releases a chip and moves it by the other die. That die is then
                     // zeroed, and the flag skips the end-of-turn check below.
                     if (Globals.dice_1Number == 6 || Globals.dice_2Number == 6) {
-                        chKeBChyd = false;
+                        checkForValidMoves = false;
                     }
                     if (Globals.dice_1Number == 6) {
                         // RELEASE ONE CHIP FORM HOME
@@ -680,7 +680,7 @@ public class GameHandler : MonoBehaviour
             Debug.Log(" ^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^ " );
             Debug.Log("Sets Moves for dice numbers : (" + Globals.dice_1Number + " , " + Globals.dice_2Number + ")");
             Debug.Log(" ^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^ ");
-            if (chKeBChyd) {
+            if (checkForValidMoves) {
                 // If no chip of the current colour can move, the turn ends at once.
                 var valid = FindObjectsOfType<ChipHandler>().Where(x => x.typeIs==Globals.isTurn && x.IsValidToMove == true).Count() == 0 ? false : true;
                 if (!valid) {
@@ -706,9 +706,9 @@ public class GameHandler : MonoBehaviour
             ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
             // Peers receive chip names, not positions, and match them against their own
             // identically named chips.
-            string[]  playerIDs = FindObjectsOfType<ChipHandler>().Where(chipHandler => chipHandler.typeIs == Globals.isTurn && chipHandler.IsValidToMove == true).Select(chipHandler => chipHandler.name).ToArray();
+            string[] chipNames = FindObjectsOfType<ChipHandler>().Where(chipHandler => chipHandler.typeIs == Globals.isTurn && chipHandler.IsValidToMove == true).Select(chipHandler => chipHandler.name).ToArray();
             hash.Add("PlayerId", PhotonNetwork.player.ID);
-            hash.Add("ChipsValidToMove", playerIDs);
+            hash.Add("ChipsValidToMove", chipNames);
             gameLogic.SendEventToOtherPlayers(hash, PTP_TurnManager.enableChipTurnIndicator, false, false);
         }
     }

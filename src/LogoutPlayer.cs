@@ -21,13 +21,13 @@ public class LogoutPlayer : MonoBehaviour
 
     void SubmitRequest()
     {
-        bool _condition = Globals.confirmationType.Equals(Globals.YesNo_MessageBox_Confirmation.ALREADY_LOGGED_IN);
+        bool isOtherDeviceLogout = Globals.confirmationType.Equals(Globals.YesNo_MessageBox_Confirmation.ALREADY_LOGGED_IN);
         SubmitLogoutRequest request = new SubmitLogoutRequest
         {
-            UserNameOrEmail = _condition ? loginPanelUsernameFieldValue : Globals.profileDetails.Username
+            UserNameOrEmail = isOtherDeviceLogout ? loginPanelUsernameFieldValue : Globals.profileDetails.Username
         };
-        apiHandler.EndPointName = _condition ? "app_logoutDevices" : "app_logout";
-        if (!_condition)
+        apiHandler.EndPointName = isOtherDeviceLogout ? "app_logoutDevices" : "app_logout";
+        if (!isOtherDeviceLogout)
             apiHandler.SetAuthorization();
         apiHandler.SendRequest<SubmitLogoutRequest, Response>(request, LogoutResponse);
     }
@@ -40,9 +40,9 @@ public class LogoutPlayer : MonoBehaviour
             if (res.Status.Equals("success"))
             {
                 dbHandler.ResetLocalDB();
-                bool _condition = res.Message.Contains("this"); 
-                uI_HandlerObject.HandleUI_AfterLoggedOut(_condition);
-                if (!_condition)
+                bool isSimpleLogout = res.Message.Contains("this"); 
+                uI_HandlerObject.HandleUI_AfterLoggedOut(isSimpleLogout);
+                if (!isSimpleLogout)
                     FindObjectOfType<LoginPlayer>().SubmitLoginREQ_AfterLogout();
             }
         }

@@ -47,10 +47,10 @@ public class MultipleChipHandler : MonoBehaviour
 
 		foreach (var item in multipleChipsContainers)
 		{
-			bool condition = item.Value > 0;
+			bool hasChips = item.Value > 0;
 			// An indicator child is matched to a container by insertion order, so the indicator
 			// needs at least as many children as the dialog box, in the same order.
-			multipleChipsIndicator.GetChild(multipleChipsContainers.ToList().IndexOf(item)).gameObject.SetActive(condition);
+			multipleChipsIndicator.GetChild(multipleChipsContainers.ToList().IndexOf(item)).gameObject.SetActive(hasChips);
 		}
 
 		multipleChipsContainers.Clear();

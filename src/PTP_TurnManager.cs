@@ -110,13 +110,13 @@ public class PTP_TurnManager : Photon.PunBehaviour
     /// </summary>
     void OnEventRecieved(byte eventCode, object content, int senderId)
     {
-        Hashtable imageRay = content as Hashtable;
-        if (imageRay == null)
+        Hashtable eventContent = content as Hashtable;
+        if (eventContent == null)
         {
             return;
         }
-        string getName = string.Empty;
-        object senderPlayerId = imageRay["PlayerId"];
+        string objectName = string.Empty;
+        object senderPlayerId = eventContent["PlayerId"];
         // Events are raised to All receivers, so the sender gets its own events back; they are
         // dropped here so a move is not applied twice.
         if (senderPlayerId is int && PhotonNetwork.player.ID == (int)senderPlayerId) {
@@ -127,18 +127,18 @@ public class PTP_TurnManager : Photon.PunBehaviour
             case selectingChip:
                 // Both dice values must be ints, otherwise the event is dropped before any global
                 // state changes.
-                if (!TryGetInt(imageRay, "DO_Number", out diceOne) || !TryGetInt(imageRay, "DT_Number", out diceTwo))
+                if (!TryGetInt(eventContent, "DO_Number", out diceOne) || !TryGetInt(eventContent, "DT_Number", out diceTwo))
                 {
                     break;
                 }
                 Globals.dice_1Number = diceOne;
                 Globals.dice_2Number = diceTwo;
-                getName = imageRay["Name"] as string;
+                objectName = eventContent["Name"] as string;
 
                 // Tokens are matched by GameObject name, so token names must be the same on every
                 // client.
                 ChipHandler enableToken = FindObjectsOfType<ChipHandler>().ToList().
-                      Find(delegate (ChipHandler X) { return X.gameObject.name == getName; });
+                      Find(delegate (ChipHandler X) { return X.gameObject.name == objectName; });
 
                 if (enableToken == null)
                 {
@@ -153,53 +153,53 @@ public class PTP_TurnManager : Photon.PunBehaviour
 
             case movingChip:
                 int value = 0;
-                getName = imageRay["Name"] as string;
+                objectName = eventContent["Name"] as string;
 
                 ChipHandler movingToken = FindObjectsOfType<ChipHandler>().ToList().
-                      Find(delegate (ChipHandler X) { return X.gameObject.name == getName; });
+                      Find(delegate (ChipHandler X) { return X.gameObject.name == objectName; });
 
-                if (movingToken == null || !(imageRay["ReleaseChip"] is bool))
+                if (movingToken == null || !(eventContent["ReleaseChip"] is bool))
                 {
                     break;
                 }
 
-                GameObject player = movingToken.gameObject;
+                GameObject chipObject = movingToken.gameObject;
 
-                GameObject result = null;
+                GameObject diceNumberButton = null;
                 // Only one die value is read per move; DO_Number wins when both are present, and
                 // if neither is present the move is made with value 0 and a null dice label.
-                if (TryGetInt(imageRay, "DO_Number", out diceOne))
+                if (TryGetInt(eventContent, "DO_Number", out diceOne))
                 {
-                    result = player.transform.Find("DiceNumberDialog/Dice_1_Number").gameObject;
+                    diceNumberButton = chipObject.transform.Find("DiceNumberDialog/Dice_1_Number").gameObject;
                     Globals.dice_1Number = diceOne;
                     value = Globals.dice_1Number;
                 }
-                else if (TryGetInt(imageRay, "DT_Number", out diceTwo))
+                else if (TryGetInt(eventContent, "DT_Number", out diceTwo))
                 {
-                    result = player.transform.Find("DiceNumberDialog/Dice_2_Number").gameObject;
+                    diceNumberButton = chipObject.transform.Find("DiceNumberDialog/Dice_2_Number").gameObject;
                     Globals.dice_2Number = diceTwo;
                     value = Globals.dice_2Number;
                 }
 
-                bool release = (bool)imageRay["ReleaseChip"];
+                bool release = (bool)eventContent["ReleaseChip"];
 
-                player.GetComponent<ChipHandler>().PerformOtherPlayerMove(value, result, release);
+                chipObject.GetComponent<ChipHandler>().PerformOtherPlayerMove(value, diceNumberButton, release);
 
                 break;
 
             case rollingDice:
-                if (!TryGetInt(imageRay, "DO_Number", out diceOne) || !TryGetInt(imageRay, "DT_Number", out diceTwo))
+                if (!TryGetInt(eventContent, "DO_Number", out diceOne) || !TryGetInt(eventContent, "DT_Number", out diceTwo))
                 {
                     break;
                 }
                 Globals.dice_1Number = diceOne;
                 Globals.dice_2Number = diceTwo;
 
-                getName = imageRay["DiceName"] as string;
+                objectName = eventContent["DiceName"] as string;
 
 
                 RollDice rollingDiceComp = FindObjectsOfType<RollDice>().ToList().
-                      Find(delegate (RollDice X) { return X.gameObject.name == getName; });
+                      Find(delegate (RollDice X) { return X.gameObject.name == objectName; });
                 if (rollingDiceComp != null)
                 {
                     rollingDiceComp.RollTheOtherPlayerDice();
@@ -207,9 +207,9 @@ public class PTP_TurnManager : Photon.PunBehaviour
                 break;
 
             case capturingChip:
-                getName = imageRay["Name"] as string;
+                objectName = eventContent["Name"] as string;
                 ChipHandler capturedToken = FindObjectsOfType<ChipHandler>().ToList().
-                      Find(delegate (ChipHandler X) { return X.gameObject.name == getName; });
+                      Find(delegate (ChipHandler X) { return X.gameObject.name == objectName; });
                 if (capturedToken != null)
                 {
                     capturedToken.PerformOtherPlayerCaptureMove();
@@ -231,7 +231,7 @@ public class PTP_TurnManager : Photon.PunBehaviour
             case enableChipTurnIndicator:
                 // The cast gives null if the payload does not hold a string array, and the event
                 // is then skipped.
-                string[] chipList = imageRay["ChipsValidToMove"] as string[];
+                string[] chipList = eventContent["ChipsValidToMove"] as string[];
                 if (chipList == null)
                 {
                     break;
@@ -252,7 +252,7 @@ public class PTP_TurnManager : Photon.PunBehaviour
                 break;
             case shareMovesInTeamBased:
                 int sharedWith;
-                if (!TryGetInt(imageRay, "SharedWith", out sharedWith))
+                if (!TryGetInt(eventContent, "SharedWith", out sharedWith))
                 {
                     break;
                 }
@@ -263,9 +263,9 @@ public class PTP_TurnManager : Photon.PunBehaviour
                 break;
             case sendingGift:
                 int giftTypeIndex, playerToSendIndex, sendingPlayerIndex;
-                if (!TryGetInt(imageRay, "giftTypeIndex", out giftTypeIndex) ||
-                    !TryGetInt(imageRay, "playerToSendIndex", out playerToSendIndex) ||
-                    !TryGetInt(imageRay, "sendingPlayerIndex", out sendingPlayerIndex) ||
+                if (!TryGetInt(eventContent, "giftTypeIndex", out giftTypeIndex) ||
+                    !TryGetInt(eventContent, "playerToSendIndex", out playerToSendIndex) ||
+                    !TryGetInt(eventContent, "sendingPlayerIndex", out sendingPlayerIndex) ||
                     !System.Enum.IsDefined(typeof(GiftHandler.Gifts), giftTypeIndex))
                 {
                     break;

@@ -147,8 +147,8 @@ namespace PTP_MP
                 {
                     // A room is rejoined only if it still shows in the lobby list; otherwise this
                     // attempt just logs and waits for the next tick.
-                    var k = PhotonNetwork.GetRoomList().Where(room => room.Name == gameHndlr.RoomName);
-                    if (k.Count() > 0)
+                    var matchingRooms = PhotonNetwork.GetRoomList().Where(room => room.Name == gameHndlr.RoomName);
+                    if (matchingRooms.Count() > 0)
                     {
                         if (!PhotonNetwork.ReJoinRoom(gameHndlr.RoomName))
                         {
