@@ -38,10 +38,9 @@ public class ApiController : MonoBehaviour
         {
             uI_HadlerObject.EnableLoadingPanel();
         }
-        System.Action<bool, T2, string> local = callBack;
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
-            local.Invoke(false, default(T2), "Please check your Internet connection.");
+            callBack.Invoke(false, default(T2), "Please check your Internet connection.");
             if (uI_HadlerObject != null)
             {
                 uI_HadlerObject.DisableLoadingPanel();
@@ -79,13 +78,13 @@ public class ApiController : MonoBehaviour
                 parseError = e.Message;
             }
             Debug.Log(" RES : " + response);
-            local.Invoke(response != null, response, parseError);
+            callBack.Invoke(response != null, response, parseError);
         }
         else
         {
             Debug.Log(wwwRequest.error);
-            local.Invoke(false, default(T2), wwwRequest.error);
-            if (wwwRequest.error.ToString().Contains("401 Unauthorized"))
+            callBack.Invoke(false, default(T2), wwwRequest.error);
+            if (wwwRequest.error.Contains("401 Unauthorized"))
             {
                 FindObjectOfType<DatabaseManager>().ResetLocalDB();
                 FindObjectOfType<UI_Handler>().HandleUI_AfterLoggedOut(true);

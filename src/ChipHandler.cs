@@ -69,7 +69,7 @@ public class ChipHandler : MonoBehaviour
             // A chip counts as computer-controlled when the RollDice of the same colour carries an
             // AI_Handler. The lookup scans every RollDice on each read, and Start and OnClicked
             // both read it.
-            RollDice aiRollDice = (RollDice)FindObjectsOfType<RollDice>().ToList().Find(x => x.typeIs.Equals(typeIs));
+            RollDice aiRollDice = FindObjectsOfType<RollDice>().ToList().Find(x => x.typeIs.Equals(typeIs));
 
             return (aiRollDice.GetComponent<AI_Handler>() != null) ? true : false;
         }
@@ -410,7 +410,7 @@ public class ChipHandler : MonoBehaviour
         // numbers.
         if (IsAIChip)
         {
-            RollDice aiRollDice = (RollDice)FindObjectsOfType<RollDice>().ToList().Find(x => x.typeIs.Equals(typeIs));
+            RollDice aiRollDice = FindObjectsOfType<RollDice>().ToList().Find(x => x.typeIs.Equals(typeIs));
 
             aiRollDice.gameObject.GetComponent<AI_Handler>().ClickOnTheDiceNumber(this);
         }

@@ -40,8 +40,7 @@ public class DataService
             }
             loadDB.Dispose();
         }
-        var dbPath = _dbPath;
-        connection = new SQLiteConnection(dbPath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, false);
+        connection = new SQLiteConnection(_dbPath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, false);
     }
 
     public void UpdateRecord<T>(T obj)

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -333,8 +332,7 @@ public class GameHandler : MonoBehaviour
         Globals.ChipColorType [] playerColors = PhotonNetwork.room.CustomProperties["PlayerColors"] as Globals.ChipColorType [];
         Globals.ChipColorType myColor = playerColors[myIDfromList];
         Globals.turn = myColor;
-        // The colour is turned into a string and parsed back, which yields the same enum value.
-        StartTimer((Globals.ChipColorType)Enum.Parse(typeof(Globals.ChipColorType),Globals.turn.ToString()));
+        StartTimer(Globals.turn);
         // Only other players' turns show the 60-second countdown. On our own turn every coroutine
         // is stopped, so no countdown runs.
         if (!isMyTurn) {

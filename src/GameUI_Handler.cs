@@ -172,11 +172,10 @@ public class GameUI_Handler : MonoBehaviour
     }
     public void ShowTurnBonus()
     {
-        GameObject bonusLabel = null;
         // Effects are not spawned over the results panel.
         if (!winningPanel.activeInHierarchy)
         {
-            bonusLabel = Instantiate(turnBonusLabel, inGameEffectsParent);
+            Instantiate(turnBonusLabel, inGameEffectsParent);
         }
     }
     public void ShowMessageLabel(string message)

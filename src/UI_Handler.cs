@@ -214,8 +214,8 @@ public class UI_Handler : MonoBehaviour
 
             // Instantiating these handler prefabs is what starts the connection; the rest of this
             // method only resets the status panel.
-            GameObject connectionHandler = Instantiate(mp_connectionHandler);
-            GameObject gameHanlder = Instantiate(mp_gamehandler);
+            Instantiate(mp_connectionHandler);
+            Instantiate(mp_gamehandler);
             ResetTextFields();
 
             // Four slots, one per possible seat; all are cleared before the panel is shown.

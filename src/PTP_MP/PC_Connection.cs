@@ -92,7 +92,7 @@ namespace PTP_MP
 
                 // The second argument caps results at rooms with a maximum of 4 players, matching
                 // MaxPlayers in CreateRoom.
-                PhotonNetwork.JoinRandomRoom(custom_Properties, (byte)(4));
+                PhotonNetwork.JoinRandomRoom(custom_Properties, 4);
                 
             }
         }
@@ -240,7 +240,7 @@ namespace PTP_MP
             {
                 CustomRoomPropertiesForLobby = stringsToPropagateInRoom,
                 CustomRoomProperties = custom_Properties,
-                PlayerTtl = (int)5000,
+                PlayerTtl = 5000,
                 IsVisible = true,
                 IsOpen = true,
                 MaxPlayers = 4
@@ -259,7 +259,7 @@ namespace PTP_MP
             Debug.Log("Trying to Join a room");
             // Same filter as Connect; a failure lands in OnPhotonRandomJoinFailed, which then
             // creates a room.
-            PhotonNetwork.JoinRandomRoom(custom_Properties , (byte)(4));
+            PhotonNetwork.JoinRandomRoom(custom_Properties , 4);
             uiHandlerRef.ShowMultiplayerConnectionStatus("Connected To Master!");
         }
 
