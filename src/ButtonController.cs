@@ -73,7 +73,7 @@ public class ButtonController : MonoBehaviour
             case "PlayButton": uI_HanderRef.OnPlayButtonClicked(); break;
 
             case "BuyGiftButton": commonUI_HandlerRef.OnBuyGiftButtonClicked(transform.parent.GetComponent<Gift>()); break;
-            case "GiftBoxButton": Globals.ChipColorType chipColor = transform.parent.GetComponentInChildren<RollDice>().typeIs; gameUI_HandlerRef.OnGiftBoxButtonClicked(chipColor); break;
+            case "GiftBoxButton": gameUI_HandlerRef.OnGiftBoxButtonClicked(transform.parent.GetComponentInChildren<RollDice>().typeIs); break;
 
             case "CoinPurchaseButton":
                 commonUI_HandlerRef.OnCoinPurchaseButtonClicked(transform.Find("Text").GetComponent<Text>().text,

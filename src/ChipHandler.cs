@@ -392,7 +392,7 @@ public class ChipHandler : MonoBehaviour
         }
 
 
-        // Sends event code 3 so other players open the same dialog. Replays arrive with forward
+        // Sends selectingChip so other players open the same dialog. Replays arrive with forward
         // false, so they are not sent back.
         if (Globals.gameModeIs == Globals.GameMode.MULTIPLAYER && forward)
         {
@@ -477,7 +477,7 @@ public class ChipHandler : MonoBehaviour
         if (Globals.gameModeIs == Globals.GameMode.MULTIPLAYER && forward)
         {
             // This field table is completed and sent by MoveChip, which adds Name and PlayerId and
-            // sends code 4. It must be filled before MoveChip is called.
+            // sends movingChip. It must be filled before MoveChip is called.
             hashTable = new Hashtable();
 
             hashTable.Add("ReleaseChip", false);
@@ -768,7 +768,7 @@ public class ChipHandler : MonoBehaviour
     /// </summary>
     private void CaptureMove(bool setNextMoves, bool forward = true)
     {
-        // The walk home starts locally. In multiplayer, event code 6 then tells others to replay
+        // The walk home starts locally. In multiplayer, capturingChip then tells others to replay
         // it.
         sendOponentChipToHomeCoroutine = SendOponentChipToHome(forward, setNextMoves);
         StartCoroutine(sendOponentChipToHomeCoroutine);
@@ -987,7 +987,7 @@ public class ChipHandler : MonoBehaviour
         }
 
         // The move runs with forward false, so MoveChip sends nothing and no capture check
-        // follows. Event 4 is then sent here with the die key chosen by isFirstDice.
+        // follows. movingChip is then sent here with the die key chosen by isFirstDice.
         MoveChip(diceNumber, false);
 
         if (Globals.gameModeIs == Globals.GameMode.MULTIPLAYER)
@@ -1030,7 +1030,7 @@ public class ChipHandler : MonoBehaviour
         gameplaySoundHandlerRef.PlayAudioClip(Globals.AudioClips.FREE_FROM_JAIL);
 
         // Release is one step. In multiplayer the table set above, with ReleaseChip true, is sent
-        // by MoveChip as code 4.
+        // by MoveChip as movingChip.
         MoveChip(1, true);
     }
 

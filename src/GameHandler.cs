@@ -310,12 +310,12 @@ public class GameHandler : MonoBehaviour
         }
     }
 
-    void GotMyTurn(int myID,bool isMyTurn) {
+    void GotMyTurn(int turnPlayerId,bool isMyTurn) {
         if (isMyTurn) {
             // A player's position in "PlayerIDs" picks that player's colour from "PlayerColors" at
             // the same index, so the two room arrays must stay aligned.
-            List<int> IDs = (PhotonNetwork.room.CustomProperties["PlayerIDs"] as int[]).ToList<int>();
-            int myID_LocalIndexFromList = IDs.IndexOf(myID); 
+            List<int> IDs = (PhotonNetwork.room.CustomProperties["PlayerIDs"] as int[]).ToList();
+            int myID_LocalIndexFromList = IDs.IndexOf(turnPlayerId); 
             Globals.ChipColorType[] colors = PhotonNetwork.room.CustomProperties["PlayerColors"] as Globals.ChipColorType[];
             Globals.ChipColorType myColorFromList = colors[myID_LocalIndexFromList];
             Globals.isTurn = myColorFromList;
@@ -327,11 +327,10 @@ public class GameHandler : MonoBehaviour
         // Dialogs and per-chip dice values are cleared on every turn change, whether or not it is
         // our turn.
         DisableAllDiceDialogBoxesAndResetChipProperties();
-        List<int> idList = (PhotonNetwork.room.CustomProperties["PlayerIDs"] as int[]).ToList<int>();
-        int myIDfromList = idList.IndexOf(myID);
+        List<int> idList = (PhotonNetwork.room.CustomProperties["PlayerIDs"] as int[]).ToList();
+        int turnIndexFromList = idList.IndexOf(turnPlayerId);
         Globals.ChipColorType [] playerColors = PhotonNetwork.room.CustomProperties["PlayerColors"] as Globals.ChipColorType [];
-        Globals.ChipColorType myColor = playerColors[myIDfromList];
-        Globals.turn = myColor;
+        Globals.turn = playerColors[turnIndexFromList];
         StartTimer(Globals.turn);
         // Only other players' turns show the 60-second countdown. On our own turn every coroutine
         // is stopped, so no countdown runs.
@@ -383,7 +382,7 @@ public class GameHandler : MonoBehaviour
     private void SetTurnOverInMultiplayerMode() {
         ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
         hash.Add("PlayerId", PhotonNetwork.player.ID);
-        // Event 7 carries the bonus state so the receiving peers can tell whether the same player
+        // turnComplete carries the bonus state so the receiving peers can tell whether the same player
         // rolls again.
         gameLogic.SendEventToOtherPlayers(hash, PTP_TurnManager.turnComplete, true, IsTurnBonus);
        
@@ -474,10 +473,9 @@ public class GameHandler : MonoBehaviour
             }
         }
         else {
-            int win = 0;
             for (int i = 1; i <= numberOfPlayer; i++) {
-                win = FindObjectsOfType<ChipHandler>().Where(X => (int)X.typeIs == i && X.IsInFullHouseSlot).Count();
-                playerPositions.Add((Globals.ChipColorType)i, win);
+                int fullHouseCount = FindObjectsOfType<ChipHandler>().Where(X => (int)X.typeIs == i && X.IsInFullHouseSlot).Count();
+                playerPositions.Add((Globals.ChipColorType)i, fullHouseCount);
             }
             // Players are ordered by how many chips reached full house, most first. This ordering
             // is passed to the result screen.
@@ -488,7 +486,7 @@ public class GameHandler : MonoBehaviour
         if (Globals.gameModeIs == Globals.GameMode.MULTIPLAYER && forward) {
             ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
             hash.Add("PlayerId", PhotonNetwork.player.ID);
-            // Event 10 is sent only when forward is true. The receiving side passes false, so the
+            // gameover is sent only when forward is true. The receiving side passes false, so the
             // result is not broadcast again.
             gameLogic.SendEventToOtherPlayers(hash, PTP_TurnManager.gameover, false, false);
         }
@@ -586,7 +584,7 @@ public class GameHandler : MonoBehaviour
             if (Globals.multiplayerModeIs.Equals(Globals.MultiplayerModes.TEAM_UP)) {
                 var totalChipsInFullHouseSlots = FindObjectsOfType<ChipHandler>().Where(x => x.typeIs.Equals(Globals.isTurn) && x.IsInFullHouseSlot).ToList().Count;
                 // In team mode, once a player's 4 chips are all in full house, the roll moves the
-                // teammate's chips. isTurn switches to the teammate's colour, and event 11 tells
+                // teammate's chips. isTurn switches to the teammate's colour, and shareMovesInTeamBased tells
                 // peers which colour shared its roll.
                 if (totalChipsInFullHouseSlots == 4) {
                     chipsHavingTurn = FindObjectsOfType<ChipHandler>().Where(x => x.typeIs == Globals.isTurn).Reverse();
@@ -664,8 +662,7 @@ public class GameHandler : MonoBehaviour
                     else {
                         // A chip already on the path can move while at least one die still holds a
                         // value.
-                        var res = (Globals.dice_1Number == 0 && Globals.dice_2Number == 0) ? false : true;
-                        ch.IsValidToMove = res;
+                        ch.IsValidToMove = (Globals.dice_1Number == 0 && Globals.dice_2Number == 0) ? false : true;
                     }
                 }
 

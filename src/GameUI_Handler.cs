@@ -180,10 +180,9 @@ public class GameUI_Handler : MonoBehaviour
     }
     public void ShowMessageLabel(string message)
     {
-        GameObject labelText = null;
         if (!winningPanel.activeInHierarchy)
         {
-            labelText = Instantiate(messageLabel, inGameEffectsParent);
+            GameObject labelText = Instantiate(messageLabel, inGameEffectsParent);
             labelText.GetComponent<Text>().text = message;
         }
     }
@@ -306,9 +305,9 @@ public class GameUI_Handler : MonoBehaviour
         animatePowerUpCoroutine = AnimatePowerUp(1, powerUp.transform);
         StartCoroutine(animatePowerUpCoroutine);
     }
-    private void PlaySoundClip(Globals.AudioClips optionName)
+    private void PlaySoundClip(Globals.AudioClips audioClipName)
     {
-        gameplaySoundHandlerRef.PlayAudioClip(optionName);
+        gameplaySoundHandlerRef.PlayAudioClip(audioClipName);
     }
     private void SetHUD_PanelValues()
     {
@@ -351,9 +350,7 @@ public class GameUI_Handler : MonoBehaviour
     {
         RollDice playerDice = FindObjectsOfType<RollDice>().ToList().Find(x => x.typeIs.Equals(color));
 
-        string playerName = playerDice.transform.parent.Find("NameLabel").GetComponent<Text>().text;
-
-        return playerName;
+        return playerDice.transform.parent.Find("NameLabel").GetComponent<Text>().text;
     }
     private void SetPausePanelValues()
     {

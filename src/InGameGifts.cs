@@ -56,9 +56,7 @@ public class InGameGifts : MonoBehaviour
             {
                 if (res.Message.Contains("Gift Data"))
                 {
-                    JArray giftDetails;
-                    giftDetails = res.data["giftDetails"] as JArray;
-                    ui_HandlerRef.HandleUI_AfterGetInGameGifts(giftDetails);
+                    ui_HandlerRef.HandleUI_AfterGetInGameGifts(res.data["giftDetails"] as JArray);
                 }
                 else if (res.Message.Contains("Gift details updates."))
                 {

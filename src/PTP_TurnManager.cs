@@ -47,11 +47,11 @@ public class PTP_TurnManager : Photon.PunBehaviour
     {
         get
         {
-            return TurnExtensions.GetTurn(PhotonNetwork.room);
+            return PhotonNetwork.room.GetTurn();
         }
         set
         {
-            TurnExtensions.SetTurn(PhotonNetwork.room, value, true);
+            PhotonNetwork.room.SetTurn(value, true);
         }
     }
 
@@ -63,7 +63,7 @@ public class PTP_TurnManager : Photon.PunBehaviour
     {
         get
         {
-            return (PhotonNetwork.ServerTimestamp - TurnExtensions.GetTurnStart(PhotonNetwork.room)) / 1000.0f;
+            return (PhotonNetwork.ServerTimestamp - PhotonNetwork.room.GetTurnStart()) / 1000.0f;
         }
     }
 
@@ -341,16 +341,16 @@ public class PTP_TurnManager : Photon.PunBehaviour
             List<int> playerIdsList = new List<int>();
             if (PhotonNetwork.room != null && PhotonNetwork.room.CustomProperties["PlayerIDs"] != null)
             {
-                playerIdsList = ((int[])PhotonNetwork.room.CustomProperties["PlayerIDs"]).ToList<int>();
+                playerIdsList = ((int[])PhotonNetwork.room.CustomProperties["PlayerIDs"]).ToList();
             }
             Debug.Log(" $$ Change Turn :: Player Count == " + playerIdsList.Count);
             if (playerIdsList.Count > 0)
             {
-                var id = playerIdsList.FindIndex(X => X == PhotonNetwork.player.ID);
+                var currentIndex = playerIdsList.FindIndex(X => X == PhotonNetwork.player.ID);
 
                 // If the local id is missing, FindIndex gives -1, so index 0 picks the first
                 // player.
-                int index = id + 1;
+                int index = currentIndex + 1;
                 try
                 {
                     Turn = playerIdsList[index];
@@ -374,9 +374,9 @@ public class PTP_TurnManager : Photon.PunBehaviour
                     if (diceComp!=null && diceComp.IsDisconnectedFromServer && playerId == Turn) {
                         limit = true;
                         Debug.Log(" $$ This player is disconnected. == " + diceComp.typeIs);
-                        id = playerIdsList.FindIndex(X => X == playerId);
+                        currentIndex = playerIdsList.FindIndex(X => X == playerId);
                         Debug.Log(" $$ Change Turn at :: " + PhotonNetwork.player.ID);
-                        index = id + 1;
+                        index = currentIndex + 1;
                         try
                         {
                             Turn = playerIdsList[index];

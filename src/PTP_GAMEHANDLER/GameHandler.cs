@@ -103,10 +103,10 @@ namespace PTP_GAMEHANDLER
 			RollDice diceOfDisconnectedPlayer = FindObjectsOfType<RollDice>().ToList().Find(x => x.transform.parent.Find("NameLabel").GetComponent<Text>().text.ToLower() == disconnectedPlayer.NickName.ToLower());
 			Globals.ChipColorType disconnectedPlayerColor = diceOfDisconnectedPlayer.typeIs;
 			Debug.Log(" Disconnected Player Dice Name : " + diceOfDisconnectedPlayer.name);
-			foreach (var chips in FindObjectsOfType<ChipHandler>().Where(x => x.typeIs == disconnectedPlayerColor))
+			foreach (var chip in FindObjectsOfType<ChipHandler>().Where(x => x.typeIs == disconnectedPlayerColor))
 			{
-				Debug.Log(" Disconnected Player chip Name : " + chips.name);
-				Destroy(chips.gameObject);
+				Debug.Log(" Disconnected Player chip Name : " + chip.name);
+				Destroy(chip.gameObject);
 			}
 			diceOfDisconnectedPlayer.DisconnectPlayerAtOtherPlayerSite();
 		}

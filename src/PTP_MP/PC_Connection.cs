@@ -607,10 +607,8 @@ namespace PTP_MP
             foreach(var p in players)
             {
                 string roomStatusLabel = p.ID.Equals(PhotonNetwork.player.ID) ?  "You" : p.NickName;
-                string teamString = String.Empty;
                 sbyte playerNumber = (sbyte) (players.ToList().IndexOf(p) + 1);
-                teamString = p.ID.ToString();
-                roomStatusLabel = roomStatusLabel + " ( " + teamString + " )";
+                roomStatusLabel = roomStatusLabel + " ( " + p.ID + " )";
 
                 Debug.Log(" :: " + playerNumber + ". " + roomStatusLabel + "\n");
             }
