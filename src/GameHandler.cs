@@ -382,8 +382,8 @@ public class GameHandler : MonoBehaviour
     private void SetTurnOverInMultiplayerMode() {
         ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
         hash.Add("PlayerId", PhotonNetwork.player.ID);
-        // turnComplete carries the bonus state so the receiving peers can tell whether the same player
-        // rolls again.
+        // turnComplete carries the bonus state so the receiving peers can tell whether the same
+        // player rolls again.
         gameLogic.SendEventToOtherPlayers(hash, PTP_TurnManager.turnComplete, true, IsTurnBonus);
        
     }
@@ -584,8 +584,8 @@ public class GameHandler : MonoBehaviour
             if (Globals.multiplayerModeIs.Equals(Globals.MultiplayerModes.TEAM_UP)) {
                 var totalChipsInFullHouseSlots = FindObjectsOfType<ChipHandler>().Where(x => x.typeIs.Equals(Globals.isTurn) && x.IsInFullHouseSlot).ToList().Count;
                 // In team mode, once a player's 4 chips are all in full house, the roll moves the
-                // teammate's chips. isTurn switches to the teammate's colour, and shareMovesInTeamBased tells
-                // peers which colour shared its roll.
+                // teammate's chips. isTurn switches to the teammate's colour, and
+                // shareMovesInTeamBased tells peers which colour shared its roll.
                 if (totalChipsInFullHouseSlots == 4) {
                     chipsHavingTurn = FindObjectsOfType<ChipHandler>().Where(x => x.typeIs == Globals.isTurn).Reverse();
                     previousturn = Globals.isTurn;
