@@ -10,7 +10,8 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 2 (registered), 6-13 against the backend replacement, and the error paths they rest on.</summary>
+    /// <summary>Accounts against the backend replacement: register, log in and out, profile, leaderboard,
+    /// gifts, app version, and the error paths they rest on.</summary>
     public class AccountTests
     {
         const string Box = "Canvas/MessageBoxPanel/Box/MessageText";

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 19-23: local games in the Gameplay scene, and the rules they rest on.</summary>
+    /// <summary>Local games in the Gameplay scene, and the rules they rest on.</summary>
     public class GameplayTests
     {
         /// <summary>Main menu → play on this phone → players slider → pass and play or bots → (rewarded video) → Gameplay.</summary>

@@ -1,4 +1,4 @@
-// Test helpers for the online jobs: the Photon stand-in's relay on a free loopback port, and phones
+// Test helpers for online play: the Photon stand-in's relay on a free loopback port, and phones
 // as player PROCESSES (PhotonNetwork and Globals are static), driven by their typed commands in real time.
 using System;
 using System.Diagnostics;

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 24-28 through the Photon stand-in: betting, meeting in a room, the lobby countdown,
+    /// <summary>Online play through the Photon stand-in: betting, meeting in a room, the lobby countdown,
     /// private tables, team up, disconnecting; then the games: mirrored rolls and moves, turns, gifts,
     /// leavers.</summary>
     public class OnlineTests

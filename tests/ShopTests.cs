@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 14-18 and the table code's sharing: shop, store, ads, share.</summary>
+    /// <summary>Shop, store, ads, and sharing the table code.</summary>
     public class ShopTests
     {
         const string Coins = "Content/CoinsPanel/Pack";

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 1-5: start, returning player, guest, settings, reset.</summary>
+    /// <summary>Start, returning player, guest, settings, reset.</summary>
     public class StartTests
     {
         [Fact]

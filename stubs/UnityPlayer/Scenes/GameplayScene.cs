@@ -1,4 +1,4 @@
-// Stand-in for the Gameplay scene file: the board of DESIGN.md (68-square ring, start and safe
+// Stand-in for the Gameplay scene file: the board (68-square ring, start and safe
 // squares, home columns, houses), one chip prefab per colour, four player HUDs, the pause, results
 // and HUD panels, shop and message box, and the game's handlers, with the paths the scripts read.
 using System;
@@ -121,7 +121,7 @@ namespace UnityPlayer
             return prefab;
         }
 
-        /// <summary>The ring, start and safe squares, home columns, full houses and houses, linked as DESIGN.md says.</summary>
+        /// <summary>The ring, start and safe squares, home columns, full houses and houses, linked.</summary>
         static void Board(GameObject board, GameHandler game)
         {
             int[] starts = { 5, 22, 39, 56 }, turns = { 68, 17, 34, 51 }, safe = { 12, 17, 29, 34, 46, 51, 63, 68 };
